@@ -1,0 +1,9 @@
+namespace VPNMediator
+{
+	public enum SearchEnum
+	{
+		SrchUDPSingle,
+		SrchUDPDouble,
+		SrchNetInfo
+	}
+}
