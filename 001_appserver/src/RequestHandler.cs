@@ -54,9 +54,6 @@ namespace appserver
             }
             else
             {
-                //base64解密
-                byte[] cona = Convert.FromBase64String(ConnectionString);
-                ConnectionString = System.Text.Encoding.Default.GetString(cona);
                 //单据主表和详表先做判断
                 String[] selsql1 = { "select* from sdbs003 where bs00301='" + EscapeSql(keyid) + "'", "select *,bs00605=isnull((select sum(isnull(bs00605,0)) from sdbs006 where bs00606=bs00401),0) from sdbs004 where bs00402='" + EscapeSql(keyid) + "'", "select *,bs00405=isnull((select top 1 bs00405 from sdbs004 where bs00401=bs00606),0)-isnull((select sum(isnull(#1.bs00605,0)) from sdbs006 #1 where #1.bs00606=#2.bs00606 and #1.bs00601<>#2.bs00601),0) from sdbs006 #2 where 1=2" };
                 DataSet ds = DataHelp.getDs(selsql1, ConnectionString);
@@ -168,8 +165,6 @@ namespace appserver
             }
             else
             {
-                byte[] cona = Convert.FromBase64String(ConnectionString);
-                ConnectionString = System.Text.Encoding.Default.GetString(cona);
                 DataTable dt = DataHelp.GetDataSet("select * from sdbs005 where bs00502= '" + EscapeSql(id) + "'", ConnectionString);
                 if (dt == null)
                 {
@@ -202,8 +197,6 @@ namespace appserver
             }
             else
             {
-                byte[] cona = Convert.FromBase64String(ConnectionString);
-                ConnectionString = System.Text.Encoding.Default.GetString(cona);
                 DataTable dt = DataHelp.GetDataSet("select *,bs01530=isnull((select bs01530 from sdbs015 where bs01501=bs01706),'') from sdbs017 where bs01702='" + EscapeSql(id) + "'", ConnectionString);
                 if (dt == null)
                 {
@@ -242,9 +235,6 @@ namespace appserver
             }
             else
             {
-                //base64解密
-                byte[] cona = Convert.FromBase64String(ConnectionString);
-                ConnectionString = System.Text.Encoding.Default.GetString(cona);
                //单据主表和详表先做判断
                 String[] selsql1 = { "select bs01501,bs01502,bs01504,bs01516 from sdbs015 where bs01501='" + EscapeSql(keyid) + "'", "select bs01601,bs01603,bs01604,bs01605,bs01606 from sdbs016 where bs01602='" + EscapeSql(keyid) + "'", "select *,bs01605=isnull((select top 1 bs01605 from sdbs016 where bs01601=bs01806),0)-isnull((select sum(isnull(#1.bs01805,0)) from sdbs018 #1 where #1.bs01806=#2.bs01806 and #1.bs01801<>#2.bs01801),0) from sdbs018 #2 where 1=2" };
                 DataSet ds = DataHelp.getDs(selsql1,ConnectionString);
@@ -339,11 +329,11 @@ namespace appserver
                 {
                     s1.Update(dt3);
                     s2.Update(dt2);
-                    return ("yes");
+                    return "\"yes\"";
                 }
                 catch (Exception e)
                 {
-                    return e.Message;
+                    return "\"" + e.Message + "\"";
                 }
             }
         }

@@ -43,9 +43,8 @@ namespace appserver
         }
 
 
-        public bool isUpOk(String fId,String num)
+        public bool isUpOk(String fId,String num,String uid)
         {
-            String uid = "";
              if(uid == "")
             {
                 return false;
@@ -79,7 +78,7 @@ namespace appserver
             if (statues != "1")
             {
                 statues = "1";
-                if (!this.isUpOk(FormID, "3"))
+                if (!this.isUpOk(FormID, "3", Extensions.Request(context, "userid") ?? ""))
                 {
                     return "\"\"";
                 }
@@ -87,7 +86,7 @@ namespace appserver
             else
             {
                 statues = "0";
-                if (!this.isUpOk(FormID, "7"))
+                if (!this.isUpOk(FormID, "7", Extensions.Request(context, "userid") ?? ""))
                 {
                     return "\"\"";
                 }

@@ -28,8 +28,6 @@ namespace appserver {
                 if (formid == "" || this.ConnectionString == "") {
                     return "\"请正确填写参数\"";
                 }
-                byte[] bytes = Convert.FromBase64String(this.ConnectionString);
-                this.ConnectionString = System.Text.Encoding.Default.GetString(bytes);
 
                 //sdpz001获取删除过程，主键字段，表名,检查是否删除主表
                 string ismain = context.Request("ismain") ?? "0";//0子表，1主表

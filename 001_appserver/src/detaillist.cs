@@ -42,12 +42,12 @@ namespace appserver
             string treeid = gettb.Rows[0]["pz00510"].ToString();
             string treetext = gettb.Rows[0]["pz00509"].ToString();
             string pidname = gettb.Rows[0]["pz00507"].ToString();
-            string gettreecon = gettb.Rows[0]["pz00502"].ToString().Replace("$$$$$$", "");
-            DataTable ttb = DataHelp.GetDataSet(getcon, con);
+            string gettreecon = gettb.Rows[0]["pz00504"].ToString().Replace("$$$$$$", "''");
+            DataTable ttb = DataHelp.GetDataSet(gettreecon, con);
             string json1 = "";
             foreach (DataRow dr in ttb.Rows)
             {
-                json1 = json1 + "{\"id\":\"" + ttb.Rows[0][treeid] + "\",\"text\":\"" + ttb.Rows[0][treetext] + "\",\"parentId\":\"" + ttb.Rows[0][pidname] + "\"},";
+                json1 = json1 + "{\"id\":\"" + dr[treeid] + "\",\"text\":\"" + dr[treetext] + "\",\"parentId\":\"" + dr[pidname] + "\"},";
             }
             if (json1 != "")
             {

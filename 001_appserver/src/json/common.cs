@@ -432,7 +432,7 @@ namespace appserver.json
                         }
                     case "list":
                         {
-                            list c = new list();
+                            detailList c = new detailList();
                             json = c.ProcessRequest(data);
                             break;
                         }
@@ -454,6 +454,12 @@ namespace appserver.json
                             json = c.ProcessRequest(data);
                             break;
                         }
+                    case "OaRequestHandler":
+                        {
+                            OaRequestHandler c = new OaRequestHandler();
+                            json = c.ProcessRequest(data);
+                            break;
+                        }
                     case "oaflow":
                         {
                             oaflow c = new oaflow();
@@ -462,13 +468,13 @@ namespace appserver.json
                         }
                     case "TreeList":
                         {
-                            TreeList c = new TreeList();
+                            detailList c = new detailList();
                             json = c.ProcessRequest(data);
                             break;
                         }
                     case "update":
                         {
-                            update c = new update();
+                            Add c = new Add();
                             json = c.ProcessRequest(data);
                             break;
                         }
