@@ -49,8 +49,9 @@ public static class Program
     {
         foreach (string chunk in System.Text.RegularExpressions.Regex.Split(script, @"^\s*GO\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase))
         {
-            if (chunk.Trim() == "") continue;
-            var proc = System.Text.RegularExpressions.Regex.Match(chunk, @"^\s*create\s+proc(?:edure)?\s+(?:dbo\.)?\[?(\w+)\]?(.*?)\bas\b(.*)$", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+            string text = System.Text.RegularExpressions.Regex.Replace(chunk, @"^\s*--.*$", "", System.Text.RegularExpressions.RegexOptions.Multiline);
+            if (text.Trim() == "") continue;
+            var proc = System.Text.RegularExpressions.Regex.Match(text, @"^\s*create\s+proc(?:edure)?\s+(?:dbo\.)?\[?(\w+)\]?(.*?)\bas\b(.*)$", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
             using var cmd = db.CreateCommand();
             if (proc.Success)
             {
@@ -60,7 +61,7 @@ public static class Program
                 cmd.ExecuteNonQuery();
                 continue;
             }
-            foreach (string sql in TSql.Statements(chunk))
+            foreach (string sql in TSql.Statements(text))
             {
                 cmd.CommandText = sql;
                 cmd.ExecuteNonQuery();
