@@ -68,5 +68,57 @@ namespace Tests
             }
             finally { Sql("update sdpa001 set pa00103='1' where pa00107='CanNeedToCheck'"); }
         }
+    
+        [Fact]
+        public void DelRemovesOneOrSeveralRecordsThroughDeleteProcedure()
+        {
+            string one = NewOrder("D-1");
+            Assert.Equal("删除成功", (string)Get("url=Del.ashx&btntype=delone&formid=12015&keyid=" + one));
+            Assert.Equal("0|0", Scalar("select (select count(1) from sdbs015 where bs01501='" + one + "')||'|'||(select count(1) from sdbs016 where bs01602='" + one + "')"));
+            string a = NewCategory("D-a"), b = NewCategory("D-b");
+            Assert.Equal("", (string)Get("url=Del.ashx&btntype=del&formid=12001&keyid=" + a + "," + b));
+            Assert.Equal("0", Scalar("select count(1) from sdbs001 where bs00101 in ('" + a + "','" + b + "')"));
+            Assert.Equal("请正确填写参数", (string)Get("url=Del.ashx&btntype=delone&keyid=" + a));
+        }
+
+        [Fact]
+        public void DetailAnswersRecordAndItsGrid()
+        {
+            string id = NewOrder("E-1");
+            Assert.Equal("E-1", (string)Get("url=detail.ashx&formid=12015&keyid=" + id)[0]["bs01502"]);
+            JToken all = Get("url=detail.ashx&type=all&formid=12015&keyid=" + id);
+            Assert.Equal("E-1", (string)all[0][0]["bs01502"]);
+            JToken grid = all[1];
+            Assert.Equal("GA1", (string)grid[0][0][1]);
+            Assert.Equal(new[] { "id", "bs01603", "bs01605", "bs01606", "bs01607" }, grid[1].Select(t => (string)t));
+            Assert.Equal("0", (string)all[2][0]);
+        }
+
+        [Fact]
+        public void CheckAndUncheckSeveralRecords()
+        {
+            string a = NewOrder("K-1"), b = NewOrder("K-2");
+            Assert.Equal("操作成功", (string)Get("url=check.ashx&btntype=upStatue&formid=12015&StatueNow=1&userid=admin&keyIds=" + a));
+            Assert.Equal("1|admin", Scalar("select bs01508||'|'||bs01509 from sdbs015 where bs01501='" + a + "'"));
+            Assert.Equal("该单据已审核", (string)Get("url=check.ashx&btntype=upStatue&formid=12015&StatueNow=1&userid=admin&keyIds=" + a + "," + b));
+            Assert.Equal("1", Scalar("select bs01508 from sdbs015 where bs01501='" + b + "'"));
+            Assert.Equal("操作成功", (string)Get("url=check.ashx&btntype=upStatue&formid=12015&StatueNow=0&userid=admin&keyIds=" + a));
+            Assert.Equal("0", Scalar("select bs01508 from sdbs015 where bs01501='" + a + "'"));
+            Assert.Contains(Get("url=check.ashx&btntype=getTreeList"), f => (string)f[0] == "12015");
+        }
+
+        [Fact]
+        public void CheckToggleNeedsTheUsersRight()
+        {
+            string id = NewOrder("R-1");
+            string toggle = "url=check.ashx&btntype=UpStatue1&formid=12015&keyId=" + id + "&userid=";
+            Assert.Equal("", (string)Get(toggle + "u1"));
+            Sql("insert into sdpz025 (pz02501,pz02502,pz02503,pz02504) values ('R1','u1','G12015','3')");
+            Assert.Equal("审核成功，状态已修改为已审核", (string)Get(toggle + "u1"));
+            Assert.Equal("1|u1", Scalar("select bs01508||'|'||bs01509 from sdbs015 where bs01501='" + id + "'"));
+            Assert.Equal("", (string)Get(toggle + "u1"));
+            Assert.Equal("反审核成功，状态已修改为未审核", (string)Get(toggle + "admin"));
+            Assert.Equal("0", Scalar("select bs01508 from sdbs015 where bs01501='" + id + "'"));
+        }
     }
 }

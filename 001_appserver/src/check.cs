@@ -96,7 +96,7 @@ namespace appserver
           String uids = Extensions.Request(context, "userid").ToString();
          if (statues == "0")
          {
-             msgUp=checkfunctionS(uids, FormID, KeyID);
+             msgUp=checkfunctionS(uids, FormID, KeyID).Trim('"');
          } 
          
 
@@ -118,7 +118,7 @@ namespace appserver
         }
         else
         {
-            return "";
+            return "\"" + msgUp + "\"";
         }
          }
         
@@ -140,7 +140,7 @@ namespace appserver
                 {
                 foreach (String s in ss)
                 {
-                retu += checkfunction(uid, FormID, s);
+                retu += checkfunction(uid, FormID, s).Trim('"');
                 }
                  
                 }
@@ -150,14 +150,14 @@ namespace appserver
 
                 foreach (String s1 in ss)
                 {
-                    retu += checkfunctionS(uid, FormID, s1);
+                    retu += checkfunctionS(uid, FormID, s1).Trim('"');
                 }
                  
                 }
-                if(retu.Trim()=="\"\"")
+                if(retu.Trim()=="")
                 return "\"操作成功\"";
                 else
-                    return retu;
+                    return "\"" + retu + "\"";
             }
             catch (Exception)
             {

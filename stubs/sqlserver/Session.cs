@@ -189,6 +189,7 @@ public class Session
             }
             catch (SqliteException ex)
             {
+                Console.Error.WriteLine("error: {0}\n  in: {1}", ex.Message, s);
                 Error(ex.Message, 50000);
                 Done(0xFD, 0x02, 0, 0);
                 return false;

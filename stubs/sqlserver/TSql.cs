@@ -149,6 +149,7 @@ public static class TSql
         {
             Tok k = src[i];
             if (k.Is("dbo") && i + 1 < src.Count && src[i + 1].Is(".")) { i++; continue; }
+            if (k.Is("isnull") && i + 1 < src.Count && src[i + 1].Is("(")) k = new Tok("ifnull", 0);
             if (k.Kind == 1 && k.T.Length > 1 && k.T[0] == '0' && !k.T.Contains('.')) k = new Tok("'" + k.T + "'", 2);
             t.Add(k);
             if ((k.Is("delete") && i + 1 < src.Count && !src[i + 1].Is("from")) || (k.Is("insert") && i + 1 < src.Count && !src[i + 1].Is("into")))
@@ -258,7 +259,6 @@ public static class TSql
     /// <summary>The T-SQL functions SQLite lacks.</summary>
     public static void Register(SqliteConnection db)
     {
-        db.CreateFunction("isnull", (object a, object b) => a ?? b);
         db.CreateFunction("len", (object a) => a == null ? null : (object)(long)Text(a).TrimEnd(' ').Length);
         db.CreateFunction("getdate", () => DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"), false);
         db.CreateFunction("newid", () => Guid.NewGuid().ToString().ToUpperInvariant(), false);
