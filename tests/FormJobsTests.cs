@@ -120,5 +120,49 @@ namespace Tests
             Assert.Equal("反审核成功，状态已修改为未审核", (string)Get(toggle + "admin"));
             Assert.Equal("0", Scalar("select bs01508 from sdbs015 where bs01501='" + id + "'"));
         }
+    
+        [Fact]
+        public void ListPagesRecordsAndDetailRows()
+        {
+            Sql("delete sdbs001 insert into sdbs001 values ('C1','金属',''),('C2','螺钉类','C1'),('C3','刀具','')");
+            JToken first = Get("url=list.ashx&type=reload&formid=12001&lensize=2");
+            Assert.Equal(new[] { "C1", "C2" }, first[0].Select(r => (string)r[0]));
+            Assert.Equal("3", (string)first[1]);
+            Assert.Equal(new[] { "id", "bs00102", "bs00103" }, first[2].Select(t => (string)t));
+            string page = "url=list.ashx&type=list&resql=" + first[3] + "&lengSize=2&sqlcomon=" + first[4] + "&keylike=" + first[5];
+            Assert.Equal(new[] { "C3", "C2" }, Get(page + "&startIndex=1")[0].Select(r => (string)r[0]));
+            JToken found = Get(page + "&startIndex=0&keyword=螺钉");
+            Assert.Equal("C2", (string)found[0].Single()[0]);
+            Assert.Equal("1", (string)found[1]);
+            Assert.Equal("现金", (string)Get("url=list.ashx&type=reload&formid=12015")[6]["sjson"][0]);
+            string order = NewOrder("L-1");
+            JToken lines = Get("url=list.ashx&type=detailList&formid=12015&keyid=" + order);
+            Assert.Equal("2.0000", (string)lines[0].Single()[2]);
+            Assert.Equal("bs01605", (string)lines[1][2]);
+        }
+
+        [Fact]
+        public void TreesAnswerFlatAndNested()
+        {
+            Sql("delete sdbs001 insert into sdbs001 values ('C1','金属',''),('C2','螺钉类','C1'),('C3','刀具','')");
+            JToken flat = Get("url=TreeList.ashx&type=getTree1&formid=12001");
+            Assert.Equal(new[] { "C1", "C2", "C3" }, flat.Select(n => (string)n["id"]));
+            Assert.Equal("C1", (string)flat[1]["parentId"]);
+            JToken nested = Get("url=TreeList.ashx&type=getTree2&formid=12001");
+            Assert.Equal(new[] { "C1", "C3" }, nested.Select(n => (string)n["id"]));
+            Assert.Equal("螺钉类", (string)nested[0]["children"][0]["text"]);
+            Assert.Equal("金属", (string)Get("url=getData.ashx&formid=12001").Single(r => (string)r["bs00101"] == "C2")["parentname"]);
+        }
+
+        [Fact]
+        public void RightsAndOptions()
+        {
+            Assert.Equal("1234567", (string)Get("url=getpow.ashx&formid=12003&logid=admin"));
+            Assert.Equal("", (string)Get("url=getpow.ashx&formid=12003&logid=u2"));
+            Sql("insert into sdpz025 (pz02501,pz02502,pz02503,pz02504) values ('P1','u2','G12003','1'),('P2','u2','G12003','2')");
+            Assert.Equal("12", (string)Get("url=getpow.ashx&formid=12003&logid=u2"));
+            Assert.Equal(new[] { "现金", "转账", "支票" }, Get("url=jqurysel.ashx&colname=bs01511").Select(t => (string)t));
+            Assert.Empty(Get("url=jqurysel.ashx&colname=nothing"));
+        }
     }
 }
