@@ -131,9 +131,9 @@ namespace appserver {
                 if (needcheck == "0") {
                     string msg=FunctionHelp.checkfunction(uid,"02510",mainid,ConnectionString);
                 }
-                return "yes";
+                return "\"yes\"";
             } catch (Exception ex) {
-                return ex.Message;
+                return "\"" + ex.Message + "\"";
             }
         }
         //得到编号

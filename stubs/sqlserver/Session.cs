@@ -282,10 +282,11 @@ public class Session
     {
         if (decl.Contains("char") || decl.Contains("text") || decl.Contains("date") || decl.Contains("time")) return Col.Text;
         if (decl.Contains("dec") || decl.Contains("num") || decl.Contains("money")) return Col.Dec;
-        if (decl.Contains("image") || decl.Contains("binary") || decl.Contains("blob")) return values.All(v => v is byte[]) ? Col.Bin : Col.Text;
+        if (decl.Contains("image") || decl.Contains("binary")) return Col.Bin;
         if (decl.Contains("bigint")) return Col.BigInt;
         if (decl is "int" or "tinyint" or "smallint" or "bit") return Col.Int;
-        if (values.Count == 0) return decl.Contains("int") ? Col.Int : decl.Contains("real") ? Col.Float : Col.Text;
+        // no declared type (an expression): SQLite names the value's storage class; with no rows, a number
+        if (values.Count == 0) return Col.Float;
         if (values.All(v => v is long)) return values.All(v => (long)v >= int.MinValue && (long)v <= int.MaxValue) ? Col.Int : Col.BigInt;
         if (values.All(v => v is long || v is double)) return Col.Float;
         return values.All(v => v is byte[]) ? Col.Bin : Col.Text;
