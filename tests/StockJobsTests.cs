@@ -147,7 +147,7 @@ insert into sdym007 (ym00701,ym00702,ym00703,ym00704,ym00706) values ('T1','JG1'
             Assert.Equal(new[] { "K2" }, Get("url=listAdd.ashx&type=kehulist&keyword=乙")["data"].Select(r => (string)r["st00901"]));
             Assert.Equal("G2", (string)Get("url=goods.ashx&keyword=螺母")["data"].Single()["bs00201"]);
             Assert.Empty(Get("url=goods.ashx&keyword=螺栓")["data"]);
-            Assert.Equal("2.5000", (string)Get("url=goods.ashx&keyword=P001")["data"].Single()["bs00211"]);
+            Assert.Equal("2.0000", (string)Get("url=goods.ashx&keyword=P002螺")["data"].Single()["bs00211"]);
         }
     }
 }
