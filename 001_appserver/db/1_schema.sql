@@ -430,9 +430,9 @@ create table sdoa012 (
   oa01208 varchar(200),
   oa01209 varchar(200),
   oa01210 varchar(200),
-  oa01211 int,
-  oa01212 int,
-  oa01213 int,
+  oa01211 varchar(200),
+  oa01212 varchar(200),
+  oa01213 varchar(200),
   oa01214 int
 )
 GO

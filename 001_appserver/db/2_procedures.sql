@@ -214,11 +214,14 @@ create procedure sp_sdoa011_update @oa01101 varchar(200), @oa01102 varchar(200),
 update sdoa011 set oa01102=@oa01102, oa01103=@oa01103, oa01104=@oa01104, oa01105=@oa01105, oa01106=@oa01106, oa01107=@oa01107, oa01108=@oa01108, oa01109=@oa01109
 where oa01101=@oa01101
 GO
-create procedure sp_sdoa012_insert @oa01201 varchar(200), @oa01202 varchar(200), @oa01203 varchar(200), @oa01204 varchar(200), @oa01205 varchar(200), @oa01206 varchar(200), @oa01207 varchar(200), @oa01208 varchar(200), @oa01209 varchar(200), @oa01210 varchar(200), @oa01211 int, @oa01212 int, @oa01213 int, @oa01214 int as
+create procedure sp_sdoa012_insert @oa01201 varchar(200), @oa01202 varchar(200), @oa01203 varchar(200), @oa01204 varchar(200), @oa01205 varchar(200), @oa01206 varchar(200), @oa01207 varchar(200), @oa01208 varchar(200), @oa01209 varchar(200), @oa01210 varchar(200), @oa01211 varchar(200), @oa01212 varchar(200), @oa01213 varchar(200), @oa01214 int as
 insert into sdoa012 (oa01201,oa01202,oa01203,oa01204,oa01205,oa01206,oa01207,oa01208,oa01209,oa01210,oa01211,oa01212,oa01213,oa01214)
 values (@oa01201,@oa01202,@oa01203,@oa01204,@oa01205,@oa01206,@oa01207,@oa01208,@oa01209,@oa01210,@oa01211,@oa01212,@oa01213,@oa01214)
+insert into sdpz043 (pz04301,pz04302,pz04303,pz04304,pz04305,pz04306,pz04307,pz04308,pz04309,pz04310,pz04311,pz04312,pz04313,pz04314,pz04315,pz04316)
+select newid(),isnull((select top 1 oa00902 from sdoa009 where oa00901=oa01104),''),@oa01208,@oa01205,convert(varchar(20),getdate(),20),@oa01209,0,@oa01207,oa01105,convert(varchar(20),getdate(),20),'',oa01102,oa01103,case when @oa01204='0' then 1 else 0 end,@oa01204,oa01101
+from sdoa011 where oa01101=@oa01202
 GO
-create procedure sp_sdoa012_update @oa01201 varchar(200), @oa01202 varchar(200), @oa01203 varchar(200), @oa01204 varchar(200), @oa01205 varchar(200), @oa01206 varchar(200), @oa01207 varchar(200), @oa01208 varchar(200), @oa01209 varchar(200), @oa01210 varchar(200), @oa01211 int, @oa01212 int, @oa01213 int, @oa01214 int as
+create procedure sp_sdoa012_update @oa01201 varchar(200), @oa01202 varchar(200), @oa01203 varchar(200), @oa01204 varchar(200), @oa01205 varchar(200), @oa01206 varchar(200), @oa01207 varchar(200), @oa01208 varchar(200), @oa01209 varchar(200), @oa01210 varchar(200), @oa01211 varchar(200), @oa01212 varchar(200), @oa01213 varchar(200), @oa01214 int as
 update sdoa012 set oa01202=@oa01202, oa01203=@oa01203, oa01204=@oa01204, oa01205=@oa01205, oa01206=@oa01206, oa01207=@oa01207, oa01208=@oa01208, oa01209=@oa01209, oa01210=@oa01210, oa01211=@oa01211, oa01212=@oa01212, oa01213=@oa01213, oa01214=@oa01214
 where oa01201=@oa01201
 GO

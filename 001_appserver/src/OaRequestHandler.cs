@@ -245,7 +245,7 @@ WHERE  pz04314=0   ";
               int stv= DataHelp.ExecuteNonQuery(sql, con);
               if (stv == 1)
               {
-                  return guid;
+                  return "\"" + guid + "\"";
               }
               else
               {
@@ -340,11 +340,11 @@ WHERE  pz04314=0   ";
             {
                 if (vlid == phoneId)
                 {
-                    return "{\"statue\":\"yes\":\"msg\":\"已经绑定，无须重复绑定\"";
+                    return "{\"statue\":\"yes\",\"msg\":\"已经绑定，无须重复绑定\"}";
                 }
                 else
                 {
-                    return "{\"statue\":\"user\":\"msg\":\"该用户已经绑定其他手机\"}";
+                    return "{\"statue\":\"user\",\"msg\":\"该用户已经绑定其他手机\"}";
                 }
             }
             else
@@ -356,11 +356,11 @@ WHERE  pz04314=0   ";
                     {
                         if (vlid == phoneId)
                         {
-                            return "{\"statue\":\"yes\":\"msg\":\"已经绑定，无须重复绑定\"";
+                            return "{\"statue\":\"yes\",\"msg\":\"已经绑定，无须重复绑定\"}";
                         }
                         else
                         {
-                            return "{\"statue\":\"phone\":\"msg\":\"该手机已经绑定其他用户\"}";
+                            return "{\"statue\":\"phone\",\"msg\":\"该手机已经绑定其他用户\"}";
                         }
                     }
                 
@@ -369,11 +369,11 @@ WHERE  pz04314=0   ";
                 int val = DataHelp.ExecuteNonQuery(sqlinfo,con);
                 if (val == 1)
                 {
-                    return "{\"statue\":\"yes\":\"msg\":\"绑定成功\"}";
+                    return "{\"statue\":\"yes\",\"msg\":\"绑定成功\"}";
                 }
                 else
                 {
-                    return "{\"statue\":\"error\":\"msg\":\"绑定失败\"}";
+                    return "{\"statue\":\"error\",\"msg\":\"绑定失败\"}";
                 }
             }
         }

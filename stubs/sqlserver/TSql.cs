@@ -270,7 +270,8 @@ public static class TSql
 
     static string Text(object v) => v is double d ? d.ToString("R", CultureInfo.InvariantCulture) : System.Convert.ToString(v, CultureInfo.InvariantCulture);
 
-    static DateTime Date(object v) => DateTime.Parse(Text(v), CultureInfo.InvariantCulture);
+    // as in SQL Server, a blank string is 1900-01-01
+    static DateTime Date(object v) => Text(v).Trim() == "" ? new DateTime(1900, 1, 1) : DateTime.Parse(Text(v), CultureInfo.InvariantCulture);
 
     static long DateDiff(string part, DateTime a, DateTime b) => part.ToLowerInvariant() switch
     {

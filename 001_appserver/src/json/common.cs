@@ -67,6 +67,7 @@ namespace appserver.json
                 String index = Parmsconent.Request("index") == null ? "1" : Parmsconent.Request("index");
 
                 String result = "success";
+                String tPath = FilePath(Application.StartupPath, fname);
                 if (index == total)
                 {
                     String fid = Parmsconent.Request("fid") == null ? "" : Parmsconent.Request("fid");
@@ -97,8 +98,6 @@ namespace appserver.json
                 }
 
                 String Cts_fj = data.Substring(page + 9, data.Length - page - 9);
-                String tPath = Application.StartupPath;
-                tPath = FilePath(tPath, fname);
                 if (total == "1")
                 {
                     upaction(Cts_fj, tPath);
