@@ -4,6 +4,7 @@
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using Microsoft.Data.Sqlite;
 
 namespace SqlServerStandIn;
@@ -47,11 +48,11 @@ public static class Program
     /// <summary>Runs a T-SQL script split at GO lines; CREATE PROCEDURE keeps the body for RPC calls.</summary>
     public static void RunScript(SqliteConnection db, string script)
     {
-        foreach (string chunk in System.Text.RegularExpressions.Regex.Split(script, @"^\s*GO\s*$", System.Text.RegularExpressions.RegexOptions.Multiline | System.Text.RegularExpressions.RegexOptions.IgnoreCase))
+        foreach (string chunk in Regex.Split(script, @"^\s*GO\s*$", RegexOptions.Multiline | RegexOptions.IgnoreCase))
         {
-            string text = System.Text.RegularExpressions.Regex.Replace(chunk, @"^\s*--.*$", "", System.Text.RegularExpressions.RegexOptions.Multiline);
+            string text = Regex.Replace(chunk, @"^\s*--.*$", "", RegexOptions.Multiline);
             if (text.Trim() == "") continue;
-            var proc = System.Text.RegularExpressions.Regex.Match(text, @"^\s*create\s+proc(?:edure)?\s+(?:dbo\.)?\[?(\w+)\]?(.*?)\bas\b(.*)$", System.Text.RegularExpressions.RegexOptions.IgnoreCase | System.Text.RegularExpressions.RegexOptions.Singleline);
+            var proc = Regex.Match(text, @"^\s*create\s+proc(?:edure)?\s+(?:dbo\.)?\[?(\w+)\]?(.*?)\bas\b(.*)$", RegexOptions.IgnoreCase | RegexOptions.Singleline);
             using var cmd = db.CreateCommand();
             if (proc.Success)
             {
