@@ -68,6 +68,15 @@ namespace Tests
             }
             finally { Sql("update sdpa001 set pa00103='1' where pa00107='CanNeedToCheck'"); }
         }
+
+        [Fact]
+        public void AddSavesPurchaseOrderWithItsLines()
+        {
+            Sql("insert into sdbs002 (bs00201,bs00202,bs00203,bs00208,bs00210,bs00211,bs00233) values ('PA1','P101','扳手','个',8,10,0),('PA2','P102','钳子','把',20,25,0)");
+            string id = (string)Get("url=Add.ashx&formid=12003&mainid=&bakid=1&userid=admin&colname=bs00302,bs00303,bs00304,bs00322,bs00314&colvalue=CG-A1,2026-12-11,KH2,CK1,320&ids=PA1,PA2&nums=20,8&mons=160,160");
+            Assert.Equal("CG-A1|320", Scalar("select bs00302||'|'||bs00314 from sdbs003 where bs00301='" + id + "'"));
+            Assert.Equal("PA1 20 8 个,PA2 8 20 把", Scalar("select group_concat(bs00403||' '||bs00405||' '||bs00406||' '||bs00404) from (select * from sdbs004 where bs00402='" + id + "' order by bs00403)"));
+        }
     
         [Fact]
         public void DelRemovesOneOrSeveralRecordsThroughDeleteProcedure()

@@ -295,7 +295,7 @@ namespace appserver
             try
             {
                 Adapter.Update(dt);
-                return "\"yes\"";
+                return "yes";
             }
             catch (Exception)
             {
