@@ -97,6 +97,26 @@ namespace Tests
         }
 
         [Fact]
+        public void FailingHandlerLeavesTheMediatorListening()
+        {
+            int port = FreeUdpPort();
+            var m = new Mediator();
+            int connected = 0;
+            m.MediatorConnected += (s, e) => { if (Interlocked.Increment(ref connected) == 1) throw new InvalidOperationException("handler failed"); };
+            m.Start(port);
+            using (UdpClient a = Peer(), b = Peer())
+            {
+                Send(a, port, "X\r\nY\r\nfirst");
+                Thread.Sleep(200);
+                Send(a, port, "A\r\nB\r\nhello");
+                Thread.Sleep(200);
+                Send(b, port, "B\r\nA\r\nworld");
+                Assert.NotNull(Receive(b));
+            }
+            m.Stop();
+        }
+
+        [Fact]
         public void ShortRequestIsIgnoredAndListeningGoesOn()
         {
             int port = FreeUdpPort();

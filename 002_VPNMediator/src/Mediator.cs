@@ -30,13 +30,14 @@ namespace VPNMediator
 
 		private void disconnectTimer_Elapsed(object sender, ElapsedEventArgs e)
 		{
+			lock (this.m_Peers)
 			for (int i = 0; i < this.m_Peers.Count; i++)
 			{
 				if (DateTime.Now.Subtract(this.m_Peers[i].ConnectTime) >= Timeout)
 				{
 					MediatorDisconnectedArgs dca = new MediatorDisconnectedArgs(this.m_Peers[i].FromID, this.m_Peers[i].ToID);
 					this.FireMediatorDisconnected(dca);
-					this.m_Peers.RemoveAt(i);
+					this.m_Peers.RemoveAt(i--);
 				}
 			}
 		}
@@ -84,36 +85,39 @@ namespace VPNMediator
 					pSearching.IP = ((System.Net.IPEndPoint)(so.remoteEp)).Address.ToString();
 					pSearching.Port = ((System.Net.IPEndPoint)(so.remoteEp)).Port;
 					bool fConnected = false;
-					for (int i = 0; i < this.m_Peers.Count; i++)
-					{
-						if (m_Peers[i].FromID == pSearching.FromID && m_Peers[i].ToID == pSearching.ToID)
-						{
-							pSearching.ConnectTime = this.m_Peers[i].ConnectTime;
-							this.m_Peers[i] = pSearching;
-							fConnected = true;
-						}
-					}
-					if (fConnected == false)
-					{
-						MediatorConnectedArgs cska = new MediatorConnectedArgs(pSearching);
-						this.FireMediatorConnected(cska);
-						pSearching.ConnectTime = DateTime.Now;
-						if (cska.Allow == true)
-							this.m_Peers.Add(pSearching); // client is connecting for first time
-					}
-					Console.WriteLine("Total peers: {0}", this.m_Peers.Count.ToString());
-
 					bool foundMatch = false;
-					foreach (Peer p in this.m_Peers)
+					lock (this.m_Peers)
 					{
-						if (pSearching.FromID == p.FromID && pSearching.ToID == p.ToID)
-							continue; // dont match with yourself
-						else if (pSearching.ToID == p.FromID)
+						for (int i = 0; i < this.m_Peers.Count; i++)
 						{
-							Console.WriteLine(pSearching.FromID + " is searching for " + p.FromID);
-							pFound = p;
-							foundMatch = true;
-							break;
+							if (m_Peers[i].FromID == pSearching.FromID && m_Peers[i].ToID == pSearching.ToID)
+							{
+								pSearching.ConnectTime = this.m_Peers[i].ConnectTime;
+								this.m_Peers[i] = pSearching;
+								fConnected = true;
+							}
+						}
+						if (fConnected == false)
+						{
+							MediatorConnectedArgs cska = new MediatorConnectedArgs(pSearching);
+							this.FireMediatorConnected(cska);
+							pSearching.ConnectTime = DateTime.Now;
+							if (cska.Allow == true)
+								this.m_Peers.Add(pSearching); // client is connecting for first time
+						}
+						Console.WriteLine("Total peers: {0}", this.m_Peers.Count.ToString());
+
+						foreach (Peer p in this.m_Peers)
+						{
+							if (pSearching.FromID == p.FromID && pSearching.ToID == p.ToID)
+								continue; // dont match with yourself
+							else if (pSearching.ToID == p.FromID)
+							{
+								Console.WriteLine(pSearching.FromID + " is searching for " + p.FromID);
+								pFound = p;
+								foundMatch = true;
+								break;
+							}
 						}
 					}
 					if (foundMatch == true)
@@ -132,7 +136,7 @@ namespace VPNMediator
 			}
 			catch (System.Exception ex)
 			{
-				throw new System.Exception("Failed to receive data.", ex);
+				Console.WriteLine("Failed to receive data: " + ex.Message);
 			}
 			finally
 			{
@@ -157,7 +161,7 @@ namespace VPNMediator
 			}
 			catch (System.Exception ex)
 			{
-				throw new System.Exception("Unable to send: " + ex.Message, ex);
+				Console.WriteLine("Unable to send: " + ex.Message);
 			}
 		}
 
@@ -234,6 +238,7 @@ namespace VPNMediator
 			this.continueListening = false;
 			disconnectTimer.Stop();
 			disconnectTimer.Close();
+			m_Connector.Close();
 		}
 		public event MediatorConnectedDelegate MediatorConnected;
 		public event MediatorDisconnectedDelegate MediatorDisconnected;
