@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -22,6 +23,9 @@ namespace Tests
             string id = NewCategory("五金");
             Assert.Equal("五金", Scalar("select bs00102 from sdbs001 where bs00101='" + id + "'"));
             Assert.Equal("你输入的信息有重复!", (string)NewCategory("五金"));
+            string noMainid = "url=Add.ashx&formid=12001&bakid=1&userid=admin&colname=bs00102,bs00103&colvalue=";
+            Assert.Equal("你输入的信息有重复!", (string)Get(noMainid + "五金,"));
+            Assert.Equal("钢材", Scalar("select bs00102 from sdbs001 where bs00101='" + (string)Get(noMainid + "钢材,") + "'"));
             Assert.Equal("yes", (string)Get("url=update.ashx&formid=12001&mainid=" + id + "&userid=admin&colname=bs00102,bs00103&colvalue=工具,"));
             Assert.Equal("工具", Scalar("select bs00102 from sdbs001 where bs00101='" + id + "'"));
             Assert.Equal("请正确填写参数", (string)Get("url=Add.ashx&mainid=&userid=admin"));
@@ -101,6 +105,13 @@ namespace Tests
             Assert.Equal("GA1", (string)grid[0][0][1]);
             Assert.Equal(new[] { "id", "bs01603", "bs01605", "bs01606", "bs01607" }, grid[1].Select(t => (string)t));
             Assert.Equal("0", (string)all[2][0]);
+            Sql("insert into sdpz013 (pz01301,pz01313,pz01315) values ('T1','bs01606','1,2'),('T2','bs01607','3,4')");
+            try
+            {
+                Assert.Equal("3|4", string.Join("|", Get("url=detail.ashx&type=all&formid=12015&keyid=" + id)[1][2].Select(o => o["num"])));
+                Assert.Equal("3|4", string.Join("|", Get("url=list.ashx&type=detailList&formid=12015&keyid=" + id)[2].Select(o => o["num"])));
+            }
+            finally { Sql("delete sdpz013 where pz01301 in ('T1','T2')"); }
         }
 
         [Fact]
@@ -128,6 +139,33 @@ namespace Tests
             Assert.Equal("", (string)Get(toggle + "u1"));
             Assert.Equal("反审核成功，状态已修改为未审核", (string)Get(toggle + "admin"));
             Assert.Equal("0", Scalar("select bs01508 from sdbs015 where bs01501='" + id + "'"));
+            Assert.Equal("审核成功，状态已修改为已审核", (string)Get(toggle + "admin"));
+            Sql("update sdpz001 set pz00110='sp_missing' where pz00102='12015'");
+            try { Assert.Equal("反审核失败", (string)Get(toggle + "admin")); }
+            finally { Sql("update sdpz001 set pz00110='sp_sdbs015_update' where pz00102='12015'"); }
+            Assert.Equal("1", Scalar("select bs01508 from sdbs015 where bs01501='" + id + "'"));
+        }
+
+        [Fact]
+        public void FormSettingsRefreshAndAFailedSaveIsReported()
+        {
+            var global = new appserver.Global1 { ConnectionString = Con, LoginUserID = "admin", UserID = "admin", LoginUserName = "" };
+            var fm = new appserver.FormMessage(global, "12001", false, true);
+            fm.RefreshDate();
+            Assert.Equal("12001|bs00101", fm.FormCode + "|" + fm.KeyField);
+            fm.GetDTMaster("1=1");
+            global.ConnectionString = "Data Source=127.0.0.1,1;Initial Catalog=erp;User ID=sa;Password=x;Connect Timeout=2";
+            Assert.False(fm.DTMasterUpdate());
+        }
+
+        [Fact]
+        public void ErrorLogIsMovedAsidePastTwoMegabytes()
+        {
+            string log = Path.Combine(Directory.GetParent(System.Windows.Forms.Application.StartupPath).FullName, "Log.txt");
+            File.WriteAllText(log, new string('x', 2100 * 1024));
+            appserver.FunctionHelp.WriteErorrLog(new Exception("新错误"));
+            Assert.Contains("新错误", File.ReadAllText(log));
+            Assert.True(new FileInfo(log).Length < 10000);
         }
     
         [Fact]
@@ -138,12 +176,13 @@ namespace Tests
             Assert.Equal(new[] { "C1", "C2" }, first[0].Select(r => (string)r[0]));
             Assert.Equal("3", (string)first[1]);
             Assert.Equal(new[] { "id", "bs00102", "bs00103" }, first[2].Select(t => (string)t));
-            string page = "url=list.ashx&type=list&resql=" + first[3] + "&lengSize=2&sqlcomon=" + first[4] + "&keylike=" + first[5];
+            string page = "url=list.ashx&type=list&formid=12001&lengSize=2";
             Assert.Equal(new[] { "C3", "C2" }, Get(page + "&startIndex=1")[0].Select(r => (string)r[0]));
             JToken found = Get(page + "&startIndex=0&keyword=螺钉");
             Assert.Equal("C2", (string)found[0].Single()[0]);
             Assert.Equal("1", (string)found[1]);
-            Assert.Equal("现金", (string)Get("url=list.ashx&type=reload&formid=12015")[6]["sjson"][0]);
+            JToken options = Get("url=list.ashx&type=reload&formid=12015")[6].Single();
+            Assert.Equal("4|现金", options["num"] + "|" + options["sjson"][0]);
             string order = NewOrder("L-1");
             JToken lines = Get("url=list.ashx&type=detailList&formid=12015&keyid=" + order);
             Assert.Equal("2.0000", (string)lines[0].Single()[2]);
@@ -161,6 +200,8 @@ namespace Tests
             Assert.Equal(new[] { "C1", "C3" }, nested.Select(n => (string)n["id"]));
             Assert.Equal("螺钉类", (string)nested[0]["children"][0]["text"]);
             Assert.Equal("金属", (string)Get("url=getData.ashx&formid=12001").Single(r => (string)r["bs00101"] == "C2")["parentname"]);
+            Sql("insert into sdpz001 (pz00101,pz00102,pz00104) values ('F19929','19929','select * from sdpz029') insert into sdpz029 (pz02901,pz02902,pz02907) values ('M1','t1','x'),('M2','t2','x')");
+            Assert.Equal("M1", (string)Get("url=getData.ashx&formid=19929&userid=t1").Single()["pz02901"]);
         }
 
         [Fact]

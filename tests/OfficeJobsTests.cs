@@ -32,7 +32,13 @@ insert into sdoa010 (oa01001,oa01002,oa01003,oa01004,oa01005,oa01007,oa01013) va
             string datajson = new JArray(steps.Select(s => new JObject { ["oa01004"] = s["oa01004"], ["oa01005"] = s["oa01005"], ["oa01007"] = s["oa01007"], ["oa01003"] = "" })).ToString(Newtonsoft.Json.Formatting.None);
             Assert.Equal("success", (string)Get("url=OaRequestHandler.ashx&type=send&keyid=M1&formid=12015&maind=" + order + "&userid=o1&datajson=" + datajson)["statue"]);
             string flow = Scalar("select oa01101 from sdoa011 where oa01103='" + order + "'");
+            Sql("update sdoa012 set oa01211='0',oa01212='0',oa01213='0' where oa01202='" + flow + "'");
             return new[] { flow, Scalar("select pz04301 from sdpz043 where pz04316='" + flow + "' and pz04315='0'"), Scalar("select pz04301 from sdpz043 where pz04316='" + flow + "' and pz04315='1'") };
+        }
+
+        static string Notice(string task)
+        {
+            return Scalar("select pz02904 from sdpz029 where pz02910='" + task + "' and pz02904 like '%状态更新为%'");
         }
 
         [Fact]
@@ -43,9 +49,11 @@ insert into sdoa010 (oa01001,oa01002,oa01003,oa01004,oa01005,oa01007,oa01013) va
             Assert.Equal(flow[1], (string)Get("url=oaflow.ashx&btntype=getlist&userid=o2&tfrom=&itype=0").Single()["pz04301"]);
             Assert.Equal("审批完成", (string)Get("url=oaflow.ashx&btntype=checks&keyid=" + flow[1] + "&userid=o2&username=员工乙"));
             Assert.Equal("2|1", Scalar("select (select pz04314 from sdpz043 where pz04301='" + flow[1] + "')||'|'||(select pz04314 from sdpz043 where pz04301='" + flow[2] + "')"));
+            Assert.EndsWith("状态更新为:审核通过", Notice(flow[1]));
             Assert.Equal("0", Scalar("select bs01508 from sdbs015 where bs01501='OA-1'"));
             Assert.Equal("审批完成", (string)Get("url=oaflow.ashx&btntype=checks&keyid=" + flow[2] + "&userid=o3"));
             Assert.Equal("1|o3|1", Scalar("select bs01508||'|'||bs01509||'|'||(select oa01108 from sdoa011 where oa01101='" + flow[0] + "') from sdbs015 where bs01501='OA-1'"));
+            Assert.Equal("审批流程已经完成，不需要再审批", (string)Get("url=oaflow.ashx&btntype=checks&keyid=" + flow[2] + "&userid=o3"));
             Assert.Contains(Get("url=oaflow.ashx&btntype=getlist&userid=o3&tfrom=&itype=2"), t => (string)t["pz04301"] == flow[2]);
             Assert.Equal(2, Get("url=oaflow.ashx&btntype=getlist&userid=o1&tfrom=2000-01-01&itype=3&index=0").Count(t => (string)t["pz04316"] == flow[0]));
         }
@@ -54,10 +62,10 @@ insert into sdoa010 (oa01001,oa01002,oa01003,oa01004,oa01005,oa01007,oa01013) va
         public void RefusedApprovalStopsTheWorkflow()
         {
             string[] flow = StartApproval("OA-2");
+            Sql("update sdoa011 set oa01108=null where oa01101='" + flow[0] + "'");
             Assert.Equal("操作成功", (string)Get("url=oaflow.ashx&btntype=checkf&keyid=" + flow[1] + "&pz04316=&msgcontent=不行&username=员工乙"));
             Assert.Equal("3|2", Scalar("select pz04314||'|'||(select oa01108 from sdoa011 where oa01101='" + flow[0] + "') from sdpz043 where pz04301='" + flow[1] + "'"));
             Assert.Contains("审批拒绝 ", Scalar("select pz04311 from sdpz043 where pz04301='" + flow[1] + "'"));
-            Sql("update sdoa011 set oa01109=2 where oa01101='" + flow[0] + "'");
             Assert.Equal("审批流程已经停止，不需要再审批", (string)Get("url=oaflow.ashx&btntype=checks&keyid=" + flow[2] + "&userid=o3"));
             Assert.Equal("审批失败，当前审批流程的状态已经不需要审批", (string)Get("url=oaflow.ashx&btntype=checkf&keyid=x&pz04316=none&pz04312=&pz04313="));
         }
@@ -66,8 +74,10 @@ insert into sdoa010 (oa01001,oa01002,oa01003,oa01004,oa01005,oa01007,oa01013) va
         public void TaskIsReadFinishedRepliedAndDeleted()
         {
             string task = StartApproval("OA-3")[1];
+            Sql("update sdpz043 set pz04308=1,pz04311=null where pz04301='" + task + "'");
             Assert.Equal("操作完成", (string)Get("url=oaflow.ashx&btntype=read&keyid=" + task));
             Assert.Equal("操作完成", (string)Get("url=oaflow.ashx&btntype=finsh&keyid=" + task + "&sta=2&userid=o2&remsg=好了"));
+            Assert.EndsWith("状态更新为:已完成", Notice(task));
             Assert.Equal("1", (string)Get("url=oaflow.ashx&btntype=sendmsg&keyid=" + task + "&username=员工乙&msgcontent=收到"));
             string messages = (string)Get("url=oaflow.ashx&btntype=getmsg&keyid=" + task);
             Assert.Contains("任务变更成：已完成(员工乙)", messages);
@@ -80,13 +90,24 @@ insert into sdoa010 (oa01001,oa01002,oa01003,oa01004,oa01005,oa01007,oa01013) va
         }
 
         [Fact]
+        public void TaskListIsPagedByTen()
+        {
+            for (int i = 1; i <= 12; i++)
+                Sql("insert into sdpz043 (pz04301,pz04309,pz04310) values ('P" + i.ToString("00") + "','p9','2026-01-01 00:" + i.ToString("00") + "')");
+            string list = "url=oaflow.ashx&btntype=getlist&userid=p9&tfrom=&itype=3&index=";
+            Assert.Equal("P12", (string)Get(list + "0")[0]["pz04301"]);
+            Assert.Equal(new[] { "P02", "P01" }, Get(list + "1").Select(t => (string)t["pz04301"]));
+        }
+
+        [Fact]
         public void MailIsSentReceivedAndRead()
         {
             Assert.Equal("发送成功", (string)Get("url=maillist.ashx&type=add&userid=o1&recives=o2&msgtitle=周报&msgcontent=请查收"));
-            JToken inbox = Get("url=maillist.ashx&type=recive&userid=o2&etime=");
+            JToken inbox = Get("url=maillist.ashx&type=recive&userid=o2");
             string id = (string)inbox.Single(m => (string)m[1] == "周报")[0];
             Assert.Equal("员工甲", (string)inbox.Single(m => (string)m[1] == "周报")[2]);
-            Assert.Contains(Get("url=maillist.ashx&type=send&userid=o1&etime="), m => (string)m[0] == id && (string)m[2] == "员工乙");
+            Assert.Contains(Get("url=maillist.ashx&type=send&userid=o1"), m => (string)m[0] == id && (string)m[2] == "员工乙");
+            Assert.Contains(Get("types=x&url=maillist.ashx&type=send&userid=o1"), m => (string)m[0] == id);
             JToken mail = Get("url=maillist.ashx&type=detail&keyid=" + id)[0];
             Assert.Equal("请查收|员工甲|员工乙", mail["pz02905"] + "|" + mail["senduser"] + "|" + mail["reuser"]);
             string day = DateTime.Now.ToString("yyyy-MM-dd");
@@ -146,6 +167,14 @@ insert into sdoa010 (oa01001,oa01002,oa01003,oa01004,oa01005,oa01007,oa01013) va
             Assert.Single(Get("url=fujian.ashx&keyid=OA-F"));
             Assert.Equal("end", (string)JObject.Parse(new appserver.json.common().getdata("fname=f1.txt&total=1&index=1&tname=t&fid=F1&wend=0&username=o1@newpage@" + Convert.ToBase64String(content)))["data"]["statue"]);
             Assert.Equal("f1.txt|o1", (string)Get("url=fujian.ashx&fid=F1").Select(f => f["pz02705"] + "|" + f["pz02707"]).Single());
+            new appserver.json.common().getdata("fname=up1.txt&total=1&tname=t&username=o1&keyid=OA-G@newpage@" + Convert.ToBase64String(Encoding.UTF8.GetBytes("新")));
+            Assert.Equal("新", File.ReadAllText(path));
+            File.WriteAllText(path, new string('字', 6000));
+            JToken part = JObject.Parse(new appserver.json.common().downfile1("fname=up1.txt&index=1"));
+            string text = "";
+            for (int i = 1; i <= (int)part["total"]; i++)
+                text += Encoding.UTF8.GetString(Convert.FromBase64String((string)JObject.Parse(new appserver.json.common().downfile1("fname=up1.txt&index=" + i + "&total=" + part["total"] + "&encod=" + part["encod"]))["writedata"]));
+            Assert.Equal(new string('字', 6000), text);
         }
 
         [Fact]

@@ -104,6 +104,8 @@ insert into sdbs002 (bs00201,bs00202,bs00203,bs00208,bs00210,bs00211,bs00233) va
             Assert.Equal("权限不足", (string)Get(list + "logid=u1&userid=u1")["msg"]);
             Sql("insert into sdpz025 (pz02501,pz02502,pz02503,pz02504) values ('L1','u1','G12015','2')");
             Assert.Equal("客户甲", (string)Get(list + "logid=u1&userid=u1")["data"].Single()["kehu"]);
+            Assert.Equal("SO3", (string)Get(list + "logid=u1&userid=u1&ddpow=1")["data"].Single()["id"]);
+            Assert.Equal("SO3", (string)Get(list + "logid=u1&userid=u1&ddpow=2")["data"].Single()["id"]);
             Assert.Empty(Get("url=listAdd.ashx&type=listsel&stype=xsck&keyword=NOPE&logid=admin&userid=admin")["data"]);
         }
 
@@ -118,6 +120,8 @@ insert into sdbs002 (bs00201,bs00202,bs00203,bs00208,bs00210,bs00211,bs00233) va
             string month = DateTime.Now.ToString("yyyyMM");
             Assert.Equal("yes", (string)Get("url=listAdd.ashx&type=cgmd&keyid=K1&jsonid=PO4&jsonnum=30&bankid=B1&userid=admin&paytype=1"));
             Assert.Equal("FK" + month + "001|30", Scalar("select im09002||'|'||im09009 from sdim090 join sdim091 on im09102=im09001 where im09103='PO4'"));
+            Assert.Equal("yes", (string)Get("url=listAdd.ashx&type=cgmd&keyid=K1&jsonid=PO4&jsonnum=123456.78&bankid=B1&userid=admin&paytype=1"));
+            Assert.Equal(123456.78m, decimal.Parse(Scalar("select im09104 from sdim091 where im09103='PO4' and im09104>100")));
             Assert.Equal("yes", (string)Get("url=listAdd.ashx&type=xsmd&keyid=K1&jsonid=SO4&jsonnum=50&bankid=B1&userid=admin&paytype=1"));
             Assert.Equal("SK" + month + "001|50", Scalar("select im09202||'|'||im09209 from sdim092 join sdim093 on im09302=im09201 where im09303='SO4'"));
         }
@@ -135,6 +139,10 @@ insert into sdym007 (ym00701,ym00702,ym00703,ym00704,ym00706) values ('T1','JG1'
             Assert.Equal("yes", (string)Get("url=listAdd.ashx&type=addjiag&jiagongid=JG1&userid=admin&yanamt=100&noyanamt=2&beizhu=ok&danjia=2.25&ddnum=JG001/JY001&isruku=1&cangku=W1"));
             Assert.Equal("220.5|硬度:5", Scalar("select ym01017||'|'||ym01104||':'||ym01105 from sdym010 join sdym011 on ym01102=ym01001"));
             Assert.Equal("JG001/JY002", (string)Get("url=listAdd.ashx&type=jiadet&logid=admin&keyid=JG1")["data"][0]["ddnum"]);
+            Sql("update sdpz001 set pz00117='sp_missing' where pz00102='02510'");
+            try { Assert.NotEqual("yes", (string)Get("url=listAdd.ashx&type=addjiag&jiagongid=JG1&userid=admin&yanamt=1&noyanamt=0&beizhu=x&danjia=2.25&ddnum=JG001/JY009&isruku=0")); }
+            finally { Sql("update sdpz001 set pz00117='sp_sdym011_insert' where pz00102='02510'"); }
+            Assert.Equal("0", Scalar("select count(1) from sdym010 where ym01002='JG001/JY009'"));
             Assert.Equal("权限不足", (string)Get("url=listAdd.ashx&type=jiagongd&logid=u1")["msg"]);
         }
 

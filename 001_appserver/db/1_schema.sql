@@ -448,7 +448,7 @@ GO
 create table sdoa060 (
   oa06001 varchar(200) primary key,
   oa06002 varchar(200),
-  oa00603 varchar(200),
+  oa06003 varchar(200),
   oa06004 varchar(200),
   oa06005 varchar(200),
   oa06006 varchar(200),

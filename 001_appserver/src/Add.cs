@@ -28,7 +28,7 @@ namespace appserver
                 string procedurename = "";
                 if (formid == "" || con == "") { return "\"请正确填写参数\""; }
                 String ismain = Extensions.Request(context, "ismain") ?? "0";
-                string mainid = Extensions.Request(context, "mainid");
+                string mainid = Extensions.Request(context, "mainid") ?? "";
                 string sql = "";
                 string[] sqls = { "select pz00109,pz00110,pz00112,pz00117,pz00118, pz00127,pz00128,pz00140,pz00145,pz00146,pz00147 from sdpz001 where pz00102='" + formid.Replace("'", "''") + "'", "  SELECT PZ01012 FROM dbo.sdpz010 WHERE  pz01021='1'  AND PZ01002='" + formid.Replace("'", "''") + "'" };
                 DataSet ds = DataHelp.getDs(sqls, con);
@@ -123,7 +123,7 @@ namespace appserver
                     string str = "系统错误!";
                     string ids = Extensions.Request(context, "ids");
                     string bakid = Extensions.Request(context, "bakid");
-                    if (Extensions.Request(context, "mainid") == "")
+                    if ((Extensions.Request(context, "mainid") ?? "") == "")
                     {
                         switch (formid)
                         {
@@ -218,15 +218,15 @@ namespace appserver
             {
                 DataRow dr1 = dt1.Select("bs00201='" + idlist[i].Replace("'", "''") + "'")[0];
                 DataRow dr = dt.NewRow();
-                double price = float.Parse(dr1["bs00211"].ToString());
-                if (prices.Length > 0) { price = float.Parse(pricelist[i]); }
+                double price = double.Parse(dr1["bs00211"].ToString());
+                if (prices.Length > 0) { price = double.Parse(pricelist[i]); }
                 dr["bs01601"] = FunctionHelp.getRandomStrByTime();
                 dr["bs01602"] = manid;
                 dr["bs01603"] = idlist[i];
                 dr["bs01604"] = dr1["bs00208"].ToString();
-                dr["bs01605"] = float.Parse(numlist[i]);
+                dr["bs01605"] = double.Parse(numlist[i]);
                 dr["bs01606"] = price;
-                dr["bs01607"] = float.Parse(monlist[i]);
+                dr["bs01607"] = double.Parse(monlist[i]);
                 dr["bs01608"] = 1;
                 dr["bs01609"] = price;
                 dr["bs01611"] = "";
@@ -234,7 +234,7 @@ namespace appserver
                 dr["bs01617"] = price;
                 if (dt.Columns.Contains("bs01618"))
                 {
-                    dr["bs01618"] = float.Parse(monlist[i]);
+                    dr["bs01618"] = double.Parse(monlist[i]);
                 }
                 dt.Rows.Add(dr);
             }
@@ -266,17 +266,17 @@ namespace appserver
             {
                 DataRow dr1 = dt1.Select("bs00201='" + idlist[i].Replace("'", "''") + "'")[0];
                 DataRow dr = dt.NewRow();
-                double price = float.Parse(dr1["bs00210"].ToString());
-                if (prices.Length > 0) { price = float.Parse(pricelist[i]); }
+                double price = double.Parse(dr1["bs00210"].ToString());
+                if (prices.Length > 0) { price = double.Parse(pricelist[i]); }
                 dr["bs00401"] = FunctionHelp.getRandomStrByTime();
                 dr["bs00402"] = manid;
                 dr["bs00403"] = idlist[i];
                 dr["bs00404"] = dr1["bs00208"].ToString();
-                dr["bs00405"] = float.Parse(numlist[i]);
+                dr["bs00405"] = double.Parse(numlist[i]);
                 dr["bs00406"] = price;
-                dr["bs00407"] = float.Parse(monlist[i]);
+                dr["bs00407"] = double.Parse(monlist[i]);
                 dr["bs00408"] = 0;
-                dr["bs00409"] = float.Parse(monlist[i]);
+                dr["bs00409"] = double.Parse(monlist[i]);
                 dr["bs00410"] = 1;
                 dr["bs00412"] = price;
                 if (dt.Columns.Contains("bs00417"))

@@ -101,6 +101,34 @@ namespace appserver
             }
         }
 
+        /// <summary>
+        /// 主表和明细在同一个事务里保存：任一行失败则全部回滚，异常照常抛给调用者
+        /// </summary>
+        public static void UpdateInTransaction(string con, SqlDataAdapter master, DataTable masterTable, SqlDataAdapter detail, DataTable detailTable)
+        {
+            using (SqlConnection conn = new SqlConnection(con))
+            {
+                conn.Open();
+                SqlTransaction tran = conn.BeginTransaction();
+                try
+                {
+                    foreach (SqlCommand cmd in new[] { master.InsertCommand, master.UpdateCommand, master.DeleteCommand, detail.InsertCommand, detail.UpdateCommand, detail.DeleteCommand })
+                    {
+                        cmd.Connection = conn;
+                        cmd.Transaction = tran;
+                    }
+                    master.Update(masterTable);
+                    detail.Update(detailTable);
+                    tran.Commit();
+                }
+                catch
+                {
+                    tran.Rollback();
+                    throw;
+                }
+            }
+        }
+
         public static SqlDbType getType(string type)
         {
             switch (type)

@@ -128,6 +128,8 @@ namespace appserver
         {
             this.TimeOut.Interval = this.SqlTimeOut;
             this.global = SystemGlobal;
+            this.vFormCode = TheFormCode;
+            this.HaveStorageProcess = GetStorageProcess;
             this.InitDate(TheFormCode);
             if ((this.DetailSqlString != "") && ((this.DetailTableName != "") || (this.ListFormType == 7)))
             {
@@ -359,6 +361,10 @@ namespace appserver
                     {
                     }
                 }
+                else
+                {
+                    throw;
+                }
             }
             finally
             {
@@ -484,7 +490,8 @@ namespace appserver
                 }
                 if (!retried)
                 {
-                    transaction.Rollback();
+                    if (transaction != null)
+                        transaction.Rollback();
                     if (theDetailOld != null)
                     {
                         this.DTDetail = theDetailOld.Copy();
@@ -541,7 +548,7 @@ namespace appserver
                 this.MasterInsert.Transaction = transaction;
                 this.MasterDelete.Transaction = transaction;
 
-                if (this.LockMaster.RowState.ToString().ToUpper() != "DELETED")
+                if ((this.LockMaster != null) && (this.LockMaster.RowState.ToString().ToUpper() != "DELETED"))
                 {
                     if (((this.LockMaster != null) && (this.CheckField != "")) && (this.FormatToString(this.LockMaster[this.CheckField]) == "1"))
                     {
@@ -571,7 +578,7 @@ namespace appserver
                     this.DTDetailUpdate();
                 }
                 this.SDAMaster.Update(this.DTMaster);
-                if (this.LockMaster.RowState.ToString().ToUpper() != "DELETED")
+                if ((this.LockMaster != null) && (this.LockMaster.RowState.ToString().ToUpper() != "DELETED"))
                 {
                     if ((this.LockMaster != null) && (this.CheckField != ""))
                     {
@@ -584,6 +591,7 @@ namespace appserver
                         }
                         catch (SqlException)
                         {
+                            throw;
                         }
                         finally
                         {
@@ -611,7 +619,8 @@ namespace appserver
                 }
                 if (!retried)
                 {
-                    transaction.Rollback();
+                    if (transaction != null)
+                        transaction.Rollback();
                     if (theDetailOld != null)
                     {
                         this.DTDetail = theDetailOld.Copy();
@@ -676,6 +685,7 @@ namespace appserver
                 }
                 catch (SqlException)
                 {
+                    return false;
                 }
                 return true;
             }
@@ -1100,6 +1110,7 @@ namespace appserver
             }
             catch (SqlException)
             {
+                throw;
             }
             finally
             {
@@ -1216,7 +1227,7 @@ namespace appserver
         public string ReadString(string SQLString)
         {
             DataTable table = this.RunSql(SQLString);
-            if ((table.Rows.Count > 0) && (table.Columns.Count > 0))
+            if ((table != null) && (table.Rows.Count > 0) && (table.Columns.Count > 0))
             {
                 return table.Rows[0][0].ToString();
             }

@@ -28,7 +28,7 @@ namespace appserver
                 {
                     foreach (XmlNode node in XmlNodes)
                     {
-                        if (Id == node.SelectSingleNode("ID").InnerText)
+                        if (Id == node.SelectSingleNode("ID")?.InnerText)
                         {
                             val = node.SelectSingleNode("connStr").InnerText;
                             break;
@@ -109,9 +109,8 @@ namespace appserver
             return value == null ? null : value.Replace("'", "''");
         }
   
-        public static string sqlUp(string sql, string formId)
+        public static string sqlUp(string sql, string formId, string uid)
         {
-            string uid = "";
             switch (formId)
             {
                 //库存查询（子仓库）
@@ -236,7 +235,7 @@ namespace appserver
             }
             if (EditoLog.Length > 1024 * 1024 * 2)
             {
-                File.Move(Directory.GetCurrentDirectory() + "\\LogFile.txt", Directory.GetCurrentDirectory() + DateTime.Now.TimeOfDay + "\\LogFile.txt");
+                File.Move(str, Path + "\\Log" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".txt");
             }
             //写入错误日志
             using (FileStream fileStream = EditoLog.OpenWrite())

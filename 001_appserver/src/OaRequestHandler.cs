@@ -110,8 +110,7 @@ namespace appserver
                dr_detail["oa01214"] =0;
                dt_detail.Rows.Add(dr_detail);
            }
-           sda_main.Update(dt_main);
-           sda_detail.Update(dt_detail);
+           DataHelp.UpdateInTransaction(con, sda_main, dt_main, sda_detail, dt_detail);
            sendsysinfo(guid);
            return "{\"statue\":\"success\"}";
            }catch(Exception e)
@@ -318,7 +317,7 @@ WHERE  pz04314=0   ";
             else
             {
                 string date = dt.ToString("yyyy-MM-dd");
-                string cont = "select  oa00603 from sdoa060 where oa06008='" + FunctionHelp.SqlText(userId) + "' and oa06004='" + date + "' order by oa06006 ";
+                string cont = "select  oa06003 from sdoa060 where oa06008='" + FunctionHelp.SqlText(userId) + "' and oa06004='" + date + "' order by oa06006 ";
                 DataTable dtable = DataHelp.GetDataSet(cont, con);
                 if (dtable == null)
                 {

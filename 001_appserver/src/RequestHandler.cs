@@ -67,7 +67,7 @@ namespace appserver
                     sql = "/TH";
                 }
                 //查取是否最后一单
-                DataTable dt3 = DataHelp.GetDataSet("select top 1 * from sdbs005 where bs00502 like '" + settype + sql + "%' order by bs00502 desc", ConnectionString);
+                DataTable dt3 = DataHelp.GetDataSet("select top 1 * from sdbs005 where bs00502 like '" + settype + sql + "%' order by len(bs00502) desc,bs00502 desc", ConnectionString);
                 //获取系统参数值
                 string modetas = DataHelp.countUser("SELECT top 1 pa00103 FROM dbo.sdpa001 WHERE  pa00107='CanNeedToCheck'");
                 string str = "";
@@ -142,8 +142,7 @@ namespace appserver
                 }
                 try
                 {
-                    s1.Update(dt3);
-                    s2.Update(dt2);
+                    DataHelp.UpdateInTransaction(ConnectionString, s1, dt3, s2, dt2);
                     return "\"yes\"";
                 }
                 catch (Exception)
@@ -248,7 +247,7 @@ namespace appserver
                     sql = "/TT";
                 }
                 //查取是否最后一单
-                DataTable dt3 = DataHelp.GetDataSet("select top 1 * from sdbs017 where bs01702 like '" + settype + sql + "%' order by bs01702 desc", ConnectionString);
+                DataTable dt3 = DataHelp.GetDataSet("select top 1 * from sdbs017 where bs01702 like '" + settype + sql + "%' order by len(bs01702) desc,bs01702 desc", ConnectionString);
                 //获取系统参数值
                 string modetas = DataHelp.countUser("SELECT top 1 pa00103 FROM dbo.sdpa001 WHERE  pa00107='CanNeedToCheck'");
                 string str = "";
@@ -327,8 +326,7 @@ namespace appserver
                 }
                 try
                 {
-                    s1.Update(dt3);
-                    s2.Update(dt2);
+                    DataHelp.UpdateInTransaction(ConnectionString, s1, dt3, s2, dt2);
                     return "\"yes\"";
                 }
                 catch (Exception e)
@@ -443,12 +441,12 @@ namespace appserver
                 if (ismain == "0")
                 {
                     sql = "SELECT  pz00202,pz00204,pz00205, pz00206 FROM sdpz002 LEFT JOIN  sdpz001 ON pz00208=pz00102  where pz00208='" + EscapeSql(formid) + "'";
-                    sql += "and pz00202= pz00110 ";
+                    sql += "and pz00202= pz00109 ";
                 }
                 else
                 {
                     sql = "SELECT  pz00202,pz00204,pz00205, pz00206 FROM sdpz002 LEFT JOIN  sdpz001 ON pz00208=pz00102  where pz00208='" + EscapeSql(formid) + "'";
-                    sql += "and pz00202= pz00118";
+                    sql += "and pz00202= pz00117";
                 }
                  DataTable dt = DataHelp.GetDataSet(sql, ConnectionString);
              

@@ -104,7 +104,7 @@ namespace appserver
  
          String sqld = "update " + dts219456.Rows[0]["pz00112"] + " set " + dts219456.Rows[0]["pz00127"] + " ='" + statues + "'," + dts219456.Rows[0]["pz00128"] + " ='" + Esc(uids) + "'," + dts219456.Rows[0]["pz00140"] + " ='" + DateTime.Now.ToString("yyyy-MM-dd") + "'  where " + dts219456.Rows[0]["pz00147"] + " = '" + Esc(KeyID) + "'";
  
-        int aa = DataHelp.ExecuteNonQuery(sqld,Connection);
+        int aa = msgUp == "" ? DataHelp.ExecuteNonQuery(sqld,Connection) : 0;
         if(msgUp=="")
         {
             if(statues == "0")
@@ -159,9 +159,9 @@ namespace appserver
                 else
                     return "\"" + retu + "\"";
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                return "\"\"";
+                return "\"" + ex.Message + "\"";
             }
 
         }   

@@ -10,7 +10,7 @@ namespace appserver {
             string projectid = context.Request("projectid") ?? "";
             this.ConnectionString = Extensions.getCon(projectid);
 
-            string btntype = context.Request("btntype").ToString();
+            string btntype = context.Request("btntype") ?? "";
             switch (btntype) {
                 case "delone"://删除一条数据
                     return deldb(context);

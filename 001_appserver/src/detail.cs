@@ -85,14 +85,15 @@ namespace appserver {
                                     string[] svs = dr["options"].ToString().Split(',');
                                     json += "{\"num\":" + i + ",\"sjson\":[";
                                     foreach (string sv in svs) {
-                                        json += "\"" + sv + "\",";
+                                        json += "\"" + JsonHelp.String2Json(sv) + "\",";
                                     }
                                     json = json.Substring(0, json.Length - 1);
                                     json += "]},";
                                 }
+                                i++;
                             }
                             if (json != "") {
-                                json = json.Substring(0, json.Length - 1);
+                                json = "[" + json.Substring(0, json.Length - 1) + "]";
                             } else {
                                 json = "[]";
                             }
@@ -110,7 +111,8 @@ namespace appserver {
                         } else
                             return "\"\"";
                     }
-            } catch (Exception) {
+            } catch (Exception e) {
+                FunctionHelp.WriteErorrLog(e);
                 return "[]";
             }
         }

@@ -4,6 +4,7 @@ using System.Data;
 using Newtonsoft.Json;
 using System.Windows.Forms;
 using Newtonsoft.Json.Linq;
+using System.Text.RegularExpressions;
 
 namespace appserver
 {
@@ -47,7 +48,7 @@ namespace appserver
             string json1 = "";
             foreach (DataRow dr in ttb.Rows)
             {
-                json1 = json1 + "{\"id\":\"" + dr[treeid] + "\",\"text\":\"" + dr[treetext] + "\",\"parentId\":\"" + dr[pidname] + "\"},";
+                json1 = json1 + "{\"id\":\"" + dr[treeid] + "\",\"text\":\"" + JsonHelp.String2Json(dr[treetext].ToString()) + "\",\"parentId\":\"" + dr[pidname] + "\"},";
             }
             if (json1 != "")
             {
@@ -69,7 +70,7 @@ namespace appserver
                 string json = "";
                 foreach (DataRow dr in ttb.Select(pidname + "=''"))
                 {
-                    json = json + "{\"id\":\"" + dr[treeid] + "\",\"text\":\"" + dr[treetext] + "\"";
+                    json = json + "{\"id\":\"" + dr[treeid] + "\",\"text\":\"" + JsonHelp.String2Json(dr[treetext].ToString()) + "\"";
                     json += getJsonchild(ttb, treeid, treetext, pidname, dr[treeid].ToString());
                     json += "},";
 
@@ -94,7 +95,7 @@ namespace appserver
                 json = ",\"children\":[";
                 foreach (DataRow dr in dt.Select(pidname + "='" + SqlText(pid) + "'"))
                 {
-                    json = json + "{\"id\":\"" + dr[idname] + "\",\"text\":\"" + dr[titlename] + "\"";
+                    json = json + "{\"id\":\"" + dr[idname] + "\",\"text\":\"" + JsonHelp.String2Json(dr[titlename].ToString()) + "\"";
 
                     json += getJsonchild(dt, idname, titlename, pidname, dr[idname].ToString());
                     json += "},";
@@ -147,15 +148,16 @@ namespace appserver
                             bjson = bjson + "{\"num\":" + l1 + ",\"sjson\":[";
                             foreach (string sc in arr)
                             {
-                                bjson = bjson + "\"" + sc + "\",";
+                                bjson = bjson + "\"" + JsonHelp.String2Json(sc) + "\",";
                             }
                             bjson = bjson.Substring(0, bjson.Length - 1);
                             bjson += "]},";
                         }
+                        l1++;
                     }
                     if (bjson != "")
                     {
-                        bjson = bjson.Substring(0, bjson.Length - 1);
+                        bjson = "[" + bjson.Substring(0, bjson.Length - 1) + "]";
                     }
                     else
                     {
@@ -183,6 +185,7 @@ namespace appserver
             }
             catch (Exception e)
             {
+                FunctionHelp.WriteErorrLog(e);
                 return "[]";
             }
         }
@@ -255,15 +258,16 @@ namespace appserver
                         bjson = bjson + "{\"num\":" + l1 + ",\"sjson\":[";
                         foreach (string sc in arr)
                         {
-                            bjson = bjson + "\"" + sc + "\",";
+                            bjson = bjson + "\"" + JsonHelp.String2Json(sc) + "\",";
                         }
                         bjson = bjson.Substring(0, bjson.Length - 1);
                         bjson += "]},";
                     }
+                    l1++;
                 }
                 if (bjson != "")
                 {
-                    bjson = bjson.Substring(0, bjson.Length - 1);
+                    bjson = "[" + bjson.Substring(0, bjson.Length - 1) + "]";
                 }
                 else
                 {
@@ -278,16 +282,9 @@ namespace appserver
 
                 string sql1 = "select top " + lensize + " " + colsel + " from (" + sqlcomon + ") as ntb order by " + orderby;
                 string resortsql = "";
-                if ((orderby.Contains("DESC")) || (orderby.Contains("ASC")) || (orderby.Contains("desc")) || (orderby.Contains("asc")))
+                if (Regex.IsMatch(orderby, @"\b(asc|desc)\b", RegexOptions.IgnoreCase))
                 {
-                    if ((orderby.Contains("DESC")) || (orderby.Contains("desc")))
-                    {
-                        resortsql = orderby.Replace("DESC", "ASC").Replace("desc", "asc");
-                    }
-                    if ((orderby.Contains("ASC")) || (orderby.Contains("asc")))
-                    {
-                        resortsql = orderby.Replace("asc", "desc").Replace("ASC", "DESC");
-                    }
+                    resortsql = Regex.Replace(orderby, @"\b(asc|desc)\b", m => m.Value.ToLower() == "desc" ? "asc" : "desc", RegexOptions.IgnoreCase);
                 }
                 else
                 {
@@ -300,6 +297,7 @@ namespace appserver
             }
             catch (Exception e)
             {
+                FunctionHelp.WriteErorrLog(e);
                 return "[]";
             }
         }
@@ -308,17 +306,18 @@ namespace appserver
         {
             try
             {
-                string resql = context.Request("resql").ToString();
+                JArray first = JArray.Parse(getListFirst(context));
+                string resql = first[3].ToString();
                 int startIndex = Convert.ToInt32(context.Request("startIndex").ToString());
                 int lengSize = Convert.ToInt32(context.Request("lengSize")??"10");
                 int iresultstart = lengSize * startIndex + lengSize;
-                string sqlcomon = context.Request("sqlcomon").ToString();
+                string sqlcomon = first[4].ToString();
                 string slike = " 1=1 ";
                 string skeyword = context.Request("keyword")??"";
                 string keylike = "";
                 if (skeyword != "")
                 {
-                    keylike = context.Request("keylike").ToString();
+                    keylike = first[5].ToString();
                     keylike = keylike.Replace("@keyword", SqlText(skeyword));
                     slike = slike + " and (" + keylike + ")";
                 }
@@ -339,6 +338,7 @@ namespace appserver
             }
             catch (Exception e)
             {
+                FunctionHelp.WriteErorrLog(e);
                 return "[]";
             }
         }

@@ -16,6 +16,7 @@ namespace appserver
            }
            catch (Exception e)
            {
+               FunctionHelp.WriteErorrLog(e);
                projectsxml = "";
                return "";
 
@@ -48,7 +49,7 @@ namespace appserver
                    {
                        foreach (System.Xml.XmlNode n1 in ns)
                        {
-                           if (id == n1.SelectSingleNode("ID").InnerText)
+                           if (id == n1.SelectSingleNode("ID")?.InnerText)
                            {
                                con = n1.SelectSingleNode("connStr").InnerText;
                                break;
@@ -71,7 +72,7 @@ namespace appserver
        {
            string key = "&"+par+"=";
            int i = 0;
-           if (data.IndexOf(par) == 0)
+           if (data.IndexOf(par + "=") == 0)
            {
                key = par + "=";
            }

@@ -22,7 +22,7 @@ namespace appserver
             {
                 sql = sql + " and " + dt.Rows[0]["pz00105"];
             }
-            return JsonHelp.ToJson(DataHelp.GetDataSet(FunctionHelp.sqlUp(sql, formid), con));
+            return JsonHelp.ToJson(DataHelp.GetDataSet(FunctionHelp.sqlUp(sql, formid, FunctionHelp.SqlText(context.Request("userid") ?? "")), con));
         }
     }
 }

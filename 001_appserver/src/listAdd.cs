@@ -126,8 +126,7 @@ namespace appserver {
             SqlDataAdapter adp1 = ReadSP("02510", true);
             SqlDataAdapter adp2 = ReadSP("02510", false);
             try {
-                adp1.Update(tab);
-                adp2.Update(tab1);
+                DataHelp.UpdateInTransaction(ConnectionString, adp1, tab, adp2, tab1);
                 if (needcheck == "0") {
                     string msg=FunctionHelp.checkfunction(uid,"02510",mainid,ConnectionString);
                 }
@@ -332,10 +331,10 @@ namespace appserver {
                     taborow["im09301"] = FunctionHelp.getRandomStrByTime();
                     taborow["im09302"] = mainid; //主表ID
                     taborow["im09303"] = orderid[i];
-                    taborow["im09304"] = float.Parse(orderamt[i]);
-                    subamt += float.Parse(orderamt[i]);
+                    taborow["im09304"] = double.Parse(orderamt[i]);
+                    subamt += double.Parse(orderamt[i]);
                     taborow["im09305"] = "";
-                    if (float.Parse(orderamt[i]) > 0) {
+                    if (double.Parse(orderamt[i]) > 0) {
                         taborow["im09306"] = 0;
                     } else {
                         taborow["im09306"] = 1;
@@ -346,8 +345,7 @@ namespace appserver {
                 row["im09221"] = subamt;
                 dt.Rows.Add(row);
                 try {
-                    adp1.Update(dt);
-                    adp2.Update(tab);
+                    DataHelp.UpdateInTransaction(ConnectionString, adp1, dt, adp2, tab);
                     if (needcheck == "0") {
                         string msg = FunctionHelp.checkfunction(userid, "12192", mainid, ConnectionString);
                     }
@@ -417,10 +415,10 @@ namespace appserver {
                     taborow["im09101"] = FunctionHelp.getRandomStrByTime();
                     taborow["im09102"] = mainid; //主表ID
                     taborow["im09103"] = orderid[i];
-                    taborow["im09104"] = float.Parse(orderamt[i]);
-                    subamt += float.Parse(orderamt[i]);
+                    taborow["im09104"] = double.Parse(orderamt[i]);
+                    subamt += double.Parse(orderamt[i]);
                     taborow["im09105"] = "";
-                    if (float.Parse(orderamt[i]) > 0) {
+                    if (double.Parse(orderamt[i]) > 0) {
                         taborow["im09106"] = 0;
                     } else {
                         taborow["im09106"] = 1;
@@ -433,8 +431,7 @@ namespace appserver {
                 dt.Rows.Add(row);
                
                 try {
-                    adp1.Update(dt);
-                    adp2.Update(tab);
+                    DataHelp.UpdateInTransaction(ConnectionString, adp1, dt, adp2, tab);
                     if (needcheck == "0") {
                         string msg = FunctionHelp.checkfunction(userid, "12190", mainid, ConnectionString);
                     }
@@ -472,28 +469,28 @@ namespace appserver {
                 case "xsck":
                     sql = string.Format(@"SELECT *  FROM ( SELECT id=bs01501,ddnum=bs01502,stime=bs01503,kehu=ISNULL((SELECT TOP 1 st00902 FROM sdst009 WHERE st00901=bs01504),'')
                     ,person=ISNULL((SELECT TOP 1 st00603 FROM sdst006 WHERE st00601=bs01505),''),
-                    cangku=ISNULL((SELECT TOP 1 ps00402 FROM sdps004 WHERE ps00401=bs01516),''),etime=bs01512
+                    cangku=ISNULL((SELECT TOP 1 ps00402 FROM sdps004 WHERE ps00401=bs01516),''),etime=bs01512,uid=bs01505
                      FROM dbo.sdbs015 WHERE  bs01508=1 AND ISNULL(bs01513,0)=0 and bs01503>='{0}' and bs01503<='{1}') AS BNT WHERE 1=1", EscapeSql(dt1), EscapeSql(dt2));
                     break;
                 //销售退货
                 case "xsrk":
                     sql = string.Format(@"SELECT *  FROM ( SELECT id=bs01701,ddnum=bs01702,stime=bs01703,kehu=ISNULL((SELECT TOP 1 st00902 FROM sdst009 WHERE st00901=bs01713),'')
                     ,person=ISNULL((SELECT TOP 1 st00603 FROM sdst006 WHERE st00601=bs01705),''),
-                    cangku=ISNULL((SELECT TOP 1 ps00402 FROM sdps004 WHERE ps00401=bs01704),''),etime=bs01703
+                    cangku=ISNULL((SELECT TOP 1 ps00402 FROM sdps004 WHERE ps00401=bs01704),''),etime=bs01703,uid=bs01705
                      FROM dbo.sdbs017 WHERE  bs01709=1  and bs01703>='{0}' and bs01703<='{1}') AS BNT WHERE 1=1", EscapeSql(dt1), EscapeSql(dt2));
                     break;
                 //采购入库
                 case "cgrk":
                     sql = string.Format(@" SELECT *  FROM ( SELECT id=bs00301,ddnum=bs00302,stime=bs00303,kehu=ISNULL((SELECT TOP 1 st00902 FROM sdst009 WHERE st00901=bs00304),'')
                     ,person=ISNULL((SELECT TOP 1 st00603 FROM sdst006 WHERE st00601=bs00305),''),
-                    cangku=ISNULL((SELECT TOP 1 ps00402 FROM sdps004 WHERE ps00401=bs00322),''),etime=bs00312
+                    cangku=ISNULL((SELECT TOP 1 ps00402 FROM sdps004 WHERE ps00401=bs00322),''),etime=bs00312,uid=bs00305
                      FROM dbo.sdbs003 WHERE  bs00308=1 AND ISNULL(bs00313,0)=0 and bs00303>='{0}' and bs00303<='{1}') AS BNT WHERE 1=1", EscapeSql(dt1), EscapeSql(dt2));
                     break;
                 //出库单
                 case "cgck":
                     sql = string.Format(@" SELECT *  FROM ( SELECT id=bs00501,ddnum=bs00502,stime=bs00503,kehu=ISNULL((SELECT TOP 1 st00902 FROM sdst009 WHERE st00901=bs00513),'')
                     ,person=ISNULL((SELECT TOP 1 st00603 FROM sdst006 WHERE st00601=bs00505),''),
-                    cangku=ISNULL((SELECT TOP 1 ps00402 FROM sdps004 WHERE ps00401=bs00504),''),etime=bs00503
+                    cangku=ISNULL((SELECT TOP 1 ps00402 FROM sdps004 WHERE ps00401=bs00504),''),etime=bs00503,uid=bs00505
                      FROM dbo.sdbs005 WHERE  bs00509=1  and bs00503>='{0}' and bs00503<='{1}') AS BNT WHERE 1=1", EscapeSql(dt1), EscapeSql(dt2));
                     break;
             }
@@ -611,8 +608,7 @@ namespace appserver {
                     tabs.Rows.Add(taborow);
                 }
                 try {
-                    adp1.Update(pickTable);
-                    adp2.Update(tabs);
+                    DataHelp.UpdateInTransaction(ConnectionString, adp1, pickTable, adp2, tabs);
                     if (needcheck == "0") {
                         string msg = FunctionHelp.checkfunction(userid, "12017", pickguid, ConnectionString);
                     }
@@ -695,8 +691,7 @@ namespace appserver {
                 //退货价税合计
                 pickrow["bs02114"] = priceamt;
                 try {
-                    adp1.Update(pickTable);
-                    adp2.Update(tabs);
+                    DataHelp.UpdateInTransaction(ConnectionString, adp1, pickTable, adp2, tabs);
                     if (needcheck == "0") {
                         string msg = FunctionHelp.checkfunction(userid, "12021", pickguid, ConnectionString);
                     }
@@ -783,8 +778,7 @@ namespace appserver {
                 //退货价税合计
                 pickrow["bs02314"] = priceamt;
                 try {
-                    adp1.Update(pickTable);
-                    adp2.Update(tabs);
+                    DataHelp.UpdateInTransaction(ConnectionString, adp1, pickTable, adp2, tabs);
                     if (needcheck == "0") {
                         string msg = FunctionHelp.checkfunction(userid, "12023", pickguid, ConnectionString);
                     }
@@ -886,8 +880,7 @@ namespace appserver {
             pickrow["bs00515"] = priceamt;
             pickTable.Rows.Add(pickrow);
             try {
-                adp1.Update(pickTable);
-                adp2.Update(tabs);
+                DataHelp.UpdateInTransaction(ConnectionString, adp1, pickTable, adp2, tabs);
                 if (needcheck == "0") {
                     string msg = FunctionHelp.checkfunction(userid, "12005", pickguid, ConnectionString);
                 }
@@ -1034,7 +1027,7 @@ namespace appserver {
                                        };
                 DataSet ds = DataHelp.getDs(sqlsp, ConnectionString);
                 if (ds.Tables["0"].Rows.Count == 0) {
-                    return "[]";
+                    return "";
                 }
 
                 string aa = ds.Tables["0"].Rows[0]["pa00103"].ToString();
@@ -1076,7 +1069,7 @@ namespace appserver {
                 }
                 return sql1;
             } catch (Exception) {
-                return "";
+                throw;
             }
         }
         public bool IsReusable {

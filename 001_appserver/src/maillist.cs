@@ -55,7 +55,7 @@ namespace appserver
         {
             string userid = Extensions.Request(contetx, "userid").ToString();
             string stime = Extensions.Request(contetx, "stime")??"";
-            string etime =Extensions.Request(contetx, "etime").ToString();
+            string etime =Extensions.Request(contetx, "etime") ?? "";
              
             string strdetail ="select top 30 pz02901,pz02904,pz02907=isnull((select top 1 st00602 from sdst006 where st00601=pz02907),''),pz02906 from sdpz029 where  pz02902='" + EscapeSql(userid) + "' and isnull(pz02906,0)<>3  ";
             if (stime != "")
@@ -77,7 +77,7 @@ namespace appserver
         {
             string userid = Extensions.Request(contetx, "userid").ToString();
             string stime = Extensions.Request(contetx, "stime") ?? "";
-            string etime = Extensions.Request(contetx, "etime").ToString();
+            string etime = Extensions.Request(contetx, "etime") ?? "";
 
             string strdetail = "select top 30 pz02901,pz02904,pz02902=isnull((select top 1 st00602 from sdst006 where st00601=pz02902),''),pz02906 from sdpz029 where  pz02907='" + EscapeSql(userid) + "'   ";
             if (stime != "")

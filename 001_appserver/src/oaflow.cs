@@ -77,7 +77,7 @@ namespace appserver
             string reply = "{[" + username+ "],[" + strmsg + "],[" + content + "]},";
 
 
-            string updatediv = "update sdpz043 set pz04311=pz04311+'" + EscapeSql(reply) + "'  where pz04301='" + EscapeSql(keyid) + "'";
+            string updatediv = "update sdpz043 set pz04311=isnull(pz04311,'')+'" + EscapeSql(reply) + "'  where pz04301='" + EscapeSql(keyid) + "'";
             return DataHelp.ExecuteNonQuery(updatediv, con).ToString(); 
         }
         public string getdetail(string context)
@@ -142,7 +142,7 @@ namespace appserver
                 if (index != "")
                 {
                     int point = Convert.ToInt32(index) + 1;
-                    strdetail = "select  top 10 * from ( select top " + (point * 10) + " * from sdpz043 "  + sql + @" order by pz04310 desc) as Ntb order by pz04310 desc";
+                    strdetail = "select  top 10 * from ( select top " + (point * 10) + " * from sdpz043 "  + sql + @" order by pz04310 desc) as Ntb where pz04301 not in (select top " + (point * 10 - 10) + " pz04301 from sdpz043 " + sql + " order by pz04310 desc) order by pz04310 desc";
                 }
                 else
                     strdetail = @"select pz04301,pz04302,pz04303,pz04304,pz04305,pz04306,pz04307,pz04308,pz04310,pz04311,pz04312,pz04313,pz04316,
@@ -253,10 +253,10 @@ namespace appserver
                 teststr = teststr + "{[" + username + "],[" + strmsg + "],[" + reasion + "]},";
 
             }
-            string sql = "update sdpz043 set pz04307='" + EscapeSql(status) + "',pz04311=pz04311+'" + EscapeSql(teststr) + "' where pz04301='" + EscapeSql(keyid) + "'";
+            string sql = "update sdpz043 set pz04307='" + EscapeSql(status) + "',pz04311=isnull(pz04311,'')+'" + EscapeSql(teststr) + "' where pz04301='" + EscapeSql(keyid) + "'";
 
-            sendsysinfo(keyid);//发送系统消息
             int result = DataHelp.ExecuteNonQuery(sql, con);
+            sendsysinfo(keyid);//发送系统消息
             if (result > 0)
             {
 
@@ -315,11 +315,11 @@ namespace appserver
             }
             else
             {
-                if (DataHelp.FormatToInt(statusdt.Rows[0]["oa01109"]) == 1)
+                if (DataHelp.FormatToInt(statusdt.Rows[0]["oa01108"]) == 1)
                 {
                     return "\"审批流程已经完成，不需要再审批\""; 
                 }
-                else if (DataHelp.FormatToInt(statusdt.Rows[0]["oa01109"]) == 2)
+                else if (DataHelp.FormatToInt(statusdt.Rows[0]["oa01108"]) == 2)
                 {
                     return "\"审批流程已经停止，不需要再审批\"";
                 }
@@ -349,9 +349,8 @@ namespace appserver
             if (pos == dtpz043.Rows.Count - 1 || pos < 0)
             {
                 //完成审时   
-                string teststr1 = "update sdpz043 set pz04314=2,pz04307=2,pz04311=pz04311+'" + EscapeSql(replymsg) + "' where pz04301='" + EscapeSql(keyid) + "'" +
+                string teststr1 = "update sdpz043 set pz04314=2,pz04307=2,pz04311=isnull(pz04311,'')+'" + EscapeSql(replymsg) + "' where pz04301='" + EscapeSql(keyid) + "'" +
                 " update sdoa011 set oa01108=1 where oa01101='" + EscapeSql(DataHelp.FormatToString(keyfield)) + "'";
-                DataHelp.ExecuteNonQuery(teststr1, con);
 
 
                 Global1 global1 = new Global1();
@@ -374,7 +373,8 @@ namespace appserver
 
                     if (DataHelp.FormatToInt(fc.LockMaster[fc.CheckField]) == 1)
                     {
-                        return "该单据已审核";
+                        DataHelp.ExecuteNonQuery(teststr1, con);
+                        return "\"该单据已审核\"";
                     }
                     fc.LockMaster[fc.CheckField] = "1";
                     fc.LockMaster[fc.CheckDateField] = DateTime.Now.ToString("yyyy-MM-dd");
@@ -384,14 +384,17 @@ namespace appserver
                         fc.LockMaster[fc.CheckField] = "0";
                         fc.LockMaster[fc.CheckDateField] = "";
                         fc.LockMaster[fc.CheckManField] = "";
+                        return "\"审批失败\"";
                     }
                 }
+                //单据保存成功后流程才算完成
+                DataHelp.ExecuteNonQuery(teststr1, con);
 
             }
             else if (pos >= 0)
             {
                 string nkey = DataHelp.FormatToString(dtpz043.Rows[pos + 1]["pz04301"]);
-                string updatesql = "update sdpz043 set pz04314=2,pz04307=2,pz04311=pz04311+'" + EscapeSql(replymsg) + "' where pz04301='" + EscapeSql(keyid) + "' " +
+                string updatesql = "update sdpz043 set pz04314=2,pz04307=2,pz04311=isnull(pz04311,'')+'" + EscapeSql(replymsg) + "' where pz04301='" + EscapeSql(keyid) + "' " +
                       " update sdpz043 set pz04314=1 where pz04301='" + EscapeSql(nkey) + "' ";
 
                 int result = DataHelp.ExecuteNonQuery(updatesql, con);
@@ -409,8 +412,8 @@ namespace appserver
 SELECT  NEWID(),pz04309,Convert(VARCHAR(20),GetDate(),20),
 '我已经完成了 流程:['+pz04302+'],状态更新为:'+
  CASE  WHEN pz04308=0 THEN '已阅读' 
-       WHEN (pz04308=2 AND pz04307=1 ) THEN '审核通过'
-       WHEN (pz04308=2 AND pz04307=2 ) THEN '审核拒绝'
+       WHEN (pz04308=2 AND pz04314=2 ) THEN '审核通过'
+       WHEN (pz04308=2 AND pz04314=3 ) THEN '审核拒绝'
        WHEN (pz04308=1 AND pz04307=1 ) THEN '审核通过'
         WHEN (pz04308=1 AND pz04307=2 ) THEN '已完成'
          WHEN (pz04308=1 AND pz04307=2 ) THEN '未完成' 
@@ -463,18 +466,18 @@ WHERE  EXISTS (SELECT oa01201 FROM sdoa012 WHERE ((oa01213=0 AND oa01211=0) OR (
             }
             else
             {
-                if (Convert.ToInt32(statusdt.Rows[0]["oa01109"]) == 1)
+                if (DataHelp.FormatToInt(statusdt.Rows[0]["oa01108"]) == 1)
                 {
                     return "\"审批流程已经完成，不需要再审批\""; 
                 }
-                else if (Convert.ToInt32(statusdt.Rows[0]["oa01109"]) == 2)
+                else if (DataHelp.FormatToInt(statusdt.Rows[0]["oa01108"]) == 2)
                 {
            
                     return "\"审批流程已经停止，不需要再审批\"";
                 }
             }  
             //审批拒绝话，则审批被终止
-            string updatesql = "update sdpz043 set pz04307=2,pz04314=3,pz04311=pz04311+'" + EscapeSql(replymsg) + "' where pz04301='" + EscapeSql(keyid) + "' " +
+            string updatesql = "update sdpz043 set pz04307=2,pz04314=3,pz04311=isnull(pz04311,'')+'" + EscapeSql(replymsg) + "' where pz04301='" + EscapeSql(keyid) + "' " +
                  " update sdoa011 set oa01108=2 where oa01101='" + EscapeSql(statusdt.Rows[0]["oa01101"].ToString()) + "'";
 
             DataHelp.ExecuteNonQuery(updatesql, con);

@@ -47,7 +47,8 @@ namespace appserver {
                 string sql02 = "SELECT  st00602,st00603,st00402=ISNULL((SELECT st00402 FROM sdst004 WHERE  st00401=st00609),'') FROM sdst006 where st00601='"+userid+"'";
                 backstr += ",\"msg\":[],\"info\":"+ JsonHelp.ToJson(DataHelp.GetDataSet(sql02, this.con))+"}";
                 return backstr;
-            } catch(Exception)  {
+            } catch(Exception e)  {
+                FunctionHelp.WriteErorrLog(e);
                 return "\"\"";
             };
         }

@@ -98,6 +98,8 @@ namespace appserver.json
                 }
 
                 String Cts_fj = data.Substring(page + 9, data.Length - page - 9);
+                if (index == "1")
+                    File.Delete(tPath);
                 if (total == "1")
                 {
                     upaction(Cts_fj, tPath);
@@ -204,9 +206,10 @@ namespace appserver.json
 
             Bitmap dBitmap = new Bitmap(tPath);
             MemoryStream sourceStreamA = new MemoryStream();
-            dBitmap.Save(sourceStreamA, ImageFormat.Gif);
+            dBitmap.Save(sourceStreamA, dBitmap.RawFormat);
+            dBitmap.Dispose();
             if (sourceStreamA.Length > 10 * 1024 * 1024)
-                return "{\"statue\"\"error\",\"msg\":\"该文件超过10M，不允许下载\"}";
+                return "{\"statue\":\"error\",\"msg\":\"该文件超过10M，不允许下载\"}";
             if (index == 1)
                 total = (int)(sourceStreamA.Length / wj) + 1;
             if (index == total)
@@ -237,7 +240,10 @@ namespace appserver.json
                 FileStream fs = info.OpenRead();//使用文件信息实例的打开方法将文件打开为文件流
 
                 if (info.Length > 10 * 1024 * 1024)
-                    return "{\"statue\"\"error\",\"msg\":\"该文件超过10M，不允许下载\"}";
+                {
+                    fs.Close();
+                    return "{\"statue\":\"error\",\"msg\":\"该文件超过10M，不允许下载\"}";
+                }
 
 
                 Encoding eno;
@@ -291,15 +297,16 @@ namespace appserver.json
                 FileStream fs = info.OpenRead();//使用文件信息实例的打开方法将文件打开为文件流
 
                 if (info.Length > 10 * 1024 * 1024)
-                    return "{\"statue\"\"error\",\"msg\":\"该文件超过10M，不允许下载\"}";
+                {
+                    fs.Close();
+                    return "{\"statue\":\"error\",\"msg\":\"该文件超过10M，不允许下载\"}";
+                }
 
 
                 Encoding eno;
                 string encoding = Extensions.Request(context, "encod") == null ? "" : Extensions.Request(context, "encod");
                 if (index == 1)
                 {
-                    total = (int)(info.Length / wj) + 1;
-
                     eno = GetEncoding(fs, Encoding.Default);
                     encoding = eno.WebName;
                 }
@@ -307,23 +314,16 @@ namespace appserver.json
                 {
                     eno = System.Text.Encoding.GetEncoding(encoding);
                 }
-                if (index == total)
-                    wj = (int)(info.Length - wj * (total - 1));
-
-                byte[] buffer = new byte[wj];
+                //按字符分块，多字节字符不会被拆开
                 BinaryReader br = new BinaryReader(fs, eno);
-                int resd = 0;
-                if (index > 1)
-                {
-                    br.BaseStream.Seek(5000 * (index - 1), SeekOrigin.Begin);
-
-                }
+                br.BaseStream.Seek(0, SeekOrigin.Begin);
+                string text = eno.GetString(br.ReadBytes((int)info.Length));
                 if (index == 1)
-                {
-                    br.BaseStream.Seek(0, SeekOrigin.Begin);
-                }
-                buffer = br.ReadBytes(wj);
-                string stritem = eno.GetString(buffer);
+                    total = text.Length / wj + 1;
+                if (index == total)
+                    wj = text.Length - wj * (total - 1);
+
+                string stritem = text.Substring(5000 * (index - 1), wj);
                  byte[] bt = System.Text.Encoding.UTF8.GetBytes(stritem);
                 string base64Code = Convert.ToBase64String(bt);
             
