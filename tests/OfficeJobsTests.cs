@@ -51,6 +51,10 @@ insert into sdoa010 (oa01001,oa01002,oa01003,oa01004,oa01005,oa01007,oa01013) va
             Assert.Equal("2|1", Scalar("select (select pz04314 from sdpz043 where pz04301='" + flow[1] + "')||'|'||(select pz04314 from sdpz043 where pz04301='" + flow[2] + "')"));
             Assert.EndsWith("状态更新为:审核通过", Notice(flow[1]));
             Assert.Equal("0", Scalar("select bs01508 from sdbs015 where bs01501='OA-1'"));
+            Sql("update sdpz001 set pz00110='sp_missing' where pz00102='12015'");
+            try { Assert.Equal("审批失败", (string)Get("url=oaflow.ashx&btntype=checks&keyid=" + flow[2] + "&userid=o3")); }
+            finally { Sql("update sdpz001 set pz00110='sp_sdbs015_update' where pz00102='12015'"); }
+            Assert.Equal("1|0", Scalar("select pz04314||'|'||(select oa01108 from sdoa011 where oa01101='" + flow[0] + "') from sdpz043 where pz04301='" + flow[2] + "'"));
             Assert.Equal("审批完成", (string)Get("url=oaflow.ashx&btntype=checks&keyid=" + flow[2] + "&userid=o3"));
             Assert.Equal("1|o3|1", Scalar("select bs01508||'|'||bs01509||'|'||(select oa01108 from sdoa011 where oa01101='" + flow[0] + "') from sdbs015 where bs01501='OA-1'"));
             Assert.Equal("审批流程已经完成，不需要再审批", (string)Get("url=oaflow.ashx&btntype=checks&keyid=" + flow[2] + "&userid=o3"));
