@@ -71,9 +71,9 @@ namespace appserver
            
             string FormID = Extensions.Request(context, "formid").ToString();
             string KeyID = Extensions.Request(context, "keyId");
-            string sqls219456 = "select pz00112,pz00127,pz00128,pz00140,pz00147 from sdpz001 where pz00102='" + Esc(FormID) + "'";
-            DataTable dts219456 = DataHelp.GetDataSet(sqls219456, Connection);
-            String ccs = "select top 1 " + dts219456.Rows[0]["pz00127"] + "  from  " + dts219456.Rows[0]["pz00112"] + " where " + dts219456.Rows[0]["pz00147"] + " ='" + Esc(KeyID) + "'";
+            string sql = "select pz00112,pz00127,pz00128,pz00140,pz00147 from sdpz001 where pz00102='" + Esc(FormID) + "'";
+            DataTable dt = DataHelp.GetDataSet(sql, Connection);
+            String ccs = "select top 1 " + dt.Rows[0]["pz00127"] + "  from  " + dt.Rows[0]["pz00112"] + " where " + dt.Rows[0]["pz00147"] + " ='" + Esc(KeyID) + "'";
             String statues = DataHelp.countUser(ccs, Connection);
             if (statues != "1")
             {
@@ -102,7 +102,7 @@ namespace appserver
 
 
  
-         String sqld = "update " + dts219456.Rows[0]["pz00112"] + " set " + dts219456.Rows[0]["pz00127"] + " ='" + statues + "'," + dts219456.Rows[0]["pz00128"] + " ='" + Esc(uids) + "'," + dts219456.Rows[0]["pz00140"] + " ='" + DateTime.Now.ToString("yyyy-MM-dd") + "'  where " + dts219456.Rows[0]["pz00147"] + " = '" + Esc(KeyID) + "'";
+         String sqld = "update " + dt.Rows[0]["pz00112"] + " set " + dt.Rows[0]["pz00127"] + " ='" + statues + "'," + dt.Rows[0]["pz00128"] + " ='" + Esc(uids) + "'," + dt.Rows[0]["pz00140"] + " ='" + DateTime.Now.ToString("yyyy-MM-dd") + "'  where " + dt.Rows[0]["pz00147"] + " = '" + Esc(KeyID) + "'";
  
         int aa = msgUp == "" ? DataHelp.ExecuteNonQuery(sqld,Connection) : 0;
         if(msgUp=="")
