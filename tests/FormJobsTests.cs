@@ -151,7 +151,7 @@ namespace Tests
         {
             var global = new appserver.Global1 { ConnectionString = Con, LoginUserID = "admin", UserID = "admin", LoginUserName = "" };
             var fm = new appserver.FormMessage(global, "12001", false, true);
-            fm.RefreshDate();
+            fm.RefreshData();
             Assert.Equal("12001|bs00101", fm.FormCode + "|" + fm.KeyField);
             fm.GetDTMaster("1=1");
             global.ConnectionString = "Data Source=127.0.0.1,1;Initial Catalog=erp;User ID=sa;Password=x;Connect Timeout=2";

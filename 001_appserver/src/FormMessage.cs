@@ -130,7 +130,7 @@ namespace appserver
             this.global = SystemGlobal;
             this.vFormCode = TheFormCode;
             this.HaveStorageProcess = GetStorageProcess;
-            this.InitDate(TheFormCode);
+            this.InitData(TheFormCode);
             if ((this.DetailSqlString != "") && ((this.DetailTableName != "") || (this.ListFormType == 7)))
             {
                 this.HaveDetail = true;
@@ -228,9 +228,9 @@ namespace appserver
         {
             return this.global.ConnectionString;
         }
-        public void RefreshDate()
+        public void RefreshData()
         {
-            this.InitDate(this.vFormCode);
+            this.InitData(this.vFormCode);
             if (this.HaveStorageProcess)
             {
                 this.InitSP();
@@ -798,32 +798,32 @@ namespace appserver
             command.CommandType = CommandType.StoredProcedure;
             command.CommandText = SPName;
             DataRow[] rowArray = SPTable.Select("pz00202='" + SPName + "'");
-            SqlDbType varChar = SqlDbType.VarChar;
+            SqlDbType dbType = SqlDbType.VarChar;
             foreach (DataRow row in rowArray)
             {
                 string str2 = this.FormatToString(row["pz00206"]);
                 switch (str2)
                 {
                     case "varchar":
-                        varChar = SqlDbType.VarChar;
+                        dbType = SqlDbType.VarChar;
                         break;
                     case "decimal":
-                        varChar = SqlDbType.Decimal;
+                        dbType = SqlDbType.Decimal;
                         break;
                     case "tinyint":
-                        varChar = SqlDbType.TinyInt;
+                        dbType = SqlDbType.TinyInt;
                         break;
                     case "int":
-                        varChar = SqlDbType.Int;
+                        dbType = SqlDbType.Int;
                         break;
                     case "image":
-                        varChar = SqlDbType.Image;
+                        dbType = SqlDbType.Image;
                         break;
                     default:
-                        varChar = SqlDbType.VarChar;
+                        dbType = SqlDbType.VarChar;
                         break;
                 }
-                SqlParameter parameter = new SqlParameter(this.FormatToString(row["pz00204"]), varChar)
+                SqlParameter parameter = new SqlParameter(this.FormatToString(row["pz00204"]), dbType)
                 {
                     SourceColumn = this.FormatToString(row["pz00205"])
                 };
@@ -837,7 +837,7 @@ namespace appserver
             this.DTField = this.RunSql(string.Format("select sdpz008.*,pz01315,pz01304,pz01314 from sdpz008 left join sdpz013 on pz01313=pz00803 where pz00802='{0}' order by len(pz00809),pz00809", SqlLiteral(this.FormCode)));
         }
 
-        private void InitDate(string TheFormCode)
+        private void InitData(string TheFormCode)
         {
             string cmdText = "'" + SqlLiteral(TheFormCode) + "'";
             cmdText = string.Format("select * from sdpz001 where pz00102={0} ", cmdText) + string.Format("select sdpz008.*,pz01315,pz01304,pz01314 from sdpz008 left join sdpz013 on pz01313=pz00803 where pz00802={0} order by len(pz00809),pz00809 ", cmdText) + string.Format("select sdpz010.*,temp='',pz01304,pz01310,pz01315 from sdpz010 left join sdpz013 on pz01313=pz01012 where pz01002={0} order by len(pz01017),pz01017 ", cmdText) + "select * from sdpz002 where pz00208=" + cmdText + " order by len(pz00203),pz00203    ";
@@ -1194,10 +1194,10 @@ namespace appserver
             insertName = "";
             updateName = "";
             deleteName = "";
-            DataTable messageTable1 = this.RunSql("select * from sdpz001 where pz00102='" + SqlLiteral(vFormCode) + "'");
-            if (messageTable1.Rows.Count > 0)
+            DataTable messageTable = this.RunSql("select * from sdpz001 where pz00102='" + SqlLiteral(vFormCode) + "'");
+            if (messageTable.Rows.Count > 0)
             {
-                theMessageRow = messageTable1.Rows[0];
+                theMessageRow = messageTable.Rows[0];
             }
             if (MasterOrDetail)
             {

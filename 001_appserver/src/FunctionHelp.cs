@@ -221,21 +221,19 @@ namespace appserver
         }
         public static void WriteErorrLog(Exception ex)//错误日志
         {
-            String Date = "\\\\Log.txt";
             string Path = Directory.GetParent(Application.StartupPath).FullName;
-            String UserType = Path + Date;
-            string str = UserType;
+            string logFile = Path + "\\\\Log.txt";
             //创建日志文件组 
-            FileInfo EditoLog = new FileInfo(str);
+            FileInfo EditoLog = new FileInfo(logFile);
             if (!EditoLog.Exists)
             {
-                FileStream fs = File.Create(str);
+                FileStream fs = File.Create(logFile);
                 fs.Close();
-                EditoLog = new FileInfo(str);
+                EditoLog = new FileInfo(logFile);
             }
             if (EditoLog.Length > 1024 * 1024 * 2)
             {
-                File.Move(str, Path + "\\Log" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".txt");
+                File.Move(logFile, Path + "\\Log" + DateTime.Now.ToString("yyyyMMddHHmmss") + ".txt");
             }
             //写入错误日志
             using (FileStream fileStream = EditoLog.OpenWrite())
@@ -253,12 +251,10 @@ namespace appserver
         }
         public static void WriteErorrLog(string str)//错误日志
         {
-            String Date = "\\\\Log.txt";
-            string Path = Directory.GetParent(Application.StartupPath).FullName; 
-            String UserType = Path + Date;
-            string str0 = UserType;
+            string Path = Directory.GetParent(Application.StartupPath).FullName;
+            string logFile = Path + "\\\\Log.txt";
             //创建日志文件组 
-            FileInfo EditoLog = new FileInfo(str0);
+            FileInfo EditoLog = new FileInfo(logFile);
 
             //写入错误日志
             using (FileStream fileStream = EditoLog.OpenWrite())

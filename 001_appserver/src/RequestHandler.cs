@@ -93,8 +93,8 @@ namespace appserver
                 dt3.Clear();
                 //主表数据
                 DataRow newRow = dt3.NewRow();
-                string A = FunctionHelp.getRandomStrByTime();
-                newRow["bs00501"] = A;
+                string mainid = FunctionHelp.getRandomStrByTime();
+                newRow["bs00501"] = mainid;
                 newRow["bs00502"] = str;
                 newRow["bs00503"] = DateTime.Now.ToString("yyyy-MM-dd");
                 newRow["bs00504"] = dt.Rows[0]["bs00322"].ToString();
@@ -128,7 +128,7 @@ namespace appserver
                     DataRow newrow = dt1.Select("bs00403='" + id[i] + "'")[0];
                     DataRow newrow1 = dt2.NewRow();
                     newrow1["bs00601"] = FunctionHelp.getRandomStrByTime();
-                    newrow1["bs00602"] = A;
+                    newrow1["bs00602"] = mainid;
                     newrow1["bs00603"] = id[i];
                     newrow1["bs00604"] = newrow["bs00404"].ToString();
                     newrow1["bs00605"] = (float.Parse(num[i]) * moretype).ToString();
@@ -274,8 +274,8 @@ namespace appserver
                 dt3.Clear();
                 //主表数据
                 DataRow newRow = dt3.NewRow();
-                string A = FunctionHelp.getRandomStrByTime();
-                newRow["bs01701"] = A;
+                string mainid = FunctionHelp.getRandomStrByTime();
+                newRow["bs01701"] = mainid;
                 newRow["bs01702"] = str;
                 newRow["bs01703"] = DateTime.Now.ToString("yyyy-MM-dd");
                 newRow["bs01704"] = dt.Rows[0]["bs01516"].ToString();
@@ -311,7 +311,7 @@ namespace appserver
                     DataRow newrow = dt1.Select("bs01603='" + id[i] + "'")[0];
                     DataRow newrow1 = dt2.NewRow();
                     newrow1["bs01801"] = FunctionHelp.getRandomStrByTime();
-                    newrow1["bs01802"] = A;
+                    newrow1["bs01802"] = mainid;
                     newrow1["bs01803"] = id[i];
                     newrow1["bs01804"] = newrow["bs01604"].ToString();
                     newrow1["bs01805"] = (float.Parse(num[i]) * moretype).ToString();
@@ -345,31 +345,31 @@ namespace appserver
             SqlDataAdapter sDA = new SqlDataAdapter();
 
             DataRow Dr = null;
-            DataTable dtUserFlow;
-            string ID = "";
-            string ModifyID= "";
-            string DeleteID= "";
+            DataTable paramstable;
+            string insertSPName = "";
+            string updateSPName= "";
+            string deleteSPName= "";
             DataTable dt = DataHelp.GetDataSet("select * from sdpz001 where pz00102='" + vFormCode + "'", ConnectionString);
             if (dt.Rows.Count > 0) Dr = dt.Rows[0]; 
 
             if (MasterOrDetail)
             {
-                ID = Dr["pz00109"].ToString();
-                ModifyID = Dr["pz00110"].ToString();
-                DeleteID = Dr["pz00111"].ToString();
+                insertSPName = Dr["pz00109"].ToString();
+                updateSPName = Dr["pz00110"].ToString();
+                deleteSPName = Dr["pz00111"].ToString();
             }
             else
             {
-                ID = Dr["pz00117"].ToString();
-                ModifyID = Dr["pz00118"].ToString();
-                DeleteID = Dr["pz00119"].ToString();
+                insertSPName = Dr["pz00117"].ToString();
+                updateSPName = Dr["pz00118"].ToString();
+                deleteSPName = Dr["pz00119"].ToString();
             }
 
-            string sql = "select pz00202, pz00204,pz00205,pz00206 from sdpz002 where (pz00202='" + ID + "' or pz00202='" + ModifyID + "' or pz00202 = '" + DeleteID + "') and pz00208="+ vFormCode + " order by len(pz00203),pz00203";
-            dtUserFlow = DataHelp.GetDataSet(sql, ConnectionString);
-            sDA.InsertCommand = SetSPCommand(ID, dtUserFlow);
-            sDA.UpdateCommand = SetSPCommand(ModifyID, dtUserFlow);
-            sDA.DeleteCommand = SetSPCommand(DeleteID, dtUserFlow);
+            string sql = "select pz00202, pz00204,pz00205,pz00206 from sdpz002 where (pz00202='" + insertSPName + "' or pz00202='" + updateSPName + "' or pz00202 = '" + deleteSPName + "') and pz00208="+ vFormCode + " order by len(pz00203),pz00203";
+            paramstable = DataHelp.GetDataSet(sql, ConnectionString);
+            sDA.InsertCommand = SetSPCommand(insertSPName, paramstable);
+            sDA.UpdateCommand = SetSPCommand(updateSPName, paramstable);
+            sDA.DeleteCommand = SetSPCommand(deleteSPName, paramstable);
             return sDA;
         }
         /// <summary>

@@ -31,14 +31,14 @@ namespace appserver {
 
                 //sdpz001获取删除过程，主键字段，表名,检查是否删除主表
                 string ismain = context.Request("ismain") ?? "0";//0子表，1主表
-                string sqlmmm = "";
-                sqlmmm = "select top 1 * from sdpz002 where pz00208='" + formid + "' and pz00202=";
+                string sql = "";
+                sql = "select top 1 * from sdpz002 where pz00208='" + formid + "' and pz00202=";
                 if (ismain == "0") {
-                    sqlmmm += "(select top 1 pz00111 from sdpz001 where pz00102='" + formid + "')";
+                    sql += "(select top 1 pz00111 from sdpz001 where pz00102='" + formid + "')";
                 } else {
-                    sqlmmm += "(select top 1 pz00119 from sdpz001 where pz00102='" + formid + "')";
+                    sql += "(select top 1 pz00119 from sdpz001 where pz00102='" + formid + "')";
                 }
-                DataTable tb = DataHelp.GetDataSet(sqlmmm, this.ConnectionString);
+                DataTable tb = DataHelp.GetDataSet(sql, this.ConnectionString);
                 string keyid = context.Request("keyid").ToString();
                 string procedure = tb.Rows[0]["pz00202"].ToString();
                 SqlCommand cmd = null;
@@ -89,14 +89,14 @@ namespace appserver {
                 return "\"请正确填写参数\"";
             }
             string ismain = context.Request("ismain") ?? "0";//0子表，1主表
-            string sqlmmm = "";
-            sqlmmm = "select top 1 * from sdpz002 where pz00208='" + formid + "' and pz00202=";
+            string sql = "";
+            sql = "select top 1 * from sdpz002 where pz00208='" + formid + "' and pz00202=";
             if (ismain == "0") {
-                sqlmmm += "(select top 1 pz00111 from  sdpz001 where pz00102='" + formid + "')";
+                sql += "(select top 1 pz00111 from  sdpz001 where pz00102='" + formid + "')";
             } else {
-                sqlmmm += "(select top 1 pz00119 from sdpz001 where pz00102='" + formid + "')";
+                sql += "(select top 1 pz00119 from sdpz001 where pz00102='" + formid + "')";
             }
-            DataTable tb = DataHelp.GetDataSet(sqlmmm, tprcon);
+            DataTable tb = DataHelp.GetDataSet(sql, tprcon);
             string keyidget = context.Request("keyid") ?? "";
             string keyid = keyidget;
             string[] keyids = keyid.Split(',');

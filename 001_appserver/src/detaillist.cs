@@ -45,16 +45,16 @@ namespace appserver
             string pidname = gettb.Rows[0]["pz00507"].ToString();
             string gettreecon = gettb.Rows[0]["pz00504"].ToString().Replace("$$$$$$", "''");
             DataTable ttb = DataHelp.GetDataSet(gettreecon, con);
-            string json1 = "";
+            string json = "";
             foreach (DataRow dr in ttb.Rows)
             {
-                json1 = json1 + "{\"id\":\"" + dr[treeid] + "\",\"text\":\"" + JsonHelp.String2Json(dr[treetext].ToString()) + "\",\"parentId\":\"" + dr[pidname] + "\"},";
+                json = json + "{\"id\":\"" + dr[treeid] + "\",\"text\":\"" + JsonHelp.String2Json(dr[treetext].ToString()) + "\",\"parentId\":\"" + dr[pidname] + "\"},";
             }
-            if (json1 != "")
+            if (json != "")
             {
-                json1 = json1.Substring(0, json1.Length - 1);
+                json = json.Substring(0, json.Length - 1);
             }
-            return "[" + json1 + "]";
+            return "[" + json + "]";
         }
         public string getTreeJson2(string tcode)
         {
@@ -137,7 +137,7 @@ namespace appserver
                     string colsel = checktable.Rows[0]["pz00148"].ToString();
                     string djson = "[\"id\"";
                     string bjson = "";//bjson为设置下拉框的内容
-                    int l1 = 1;
+                    int num = 1;
                     foreach (DataRow dr in tontable.Rows)
                     {
                         colsel = colsel + "," + dr["pz00803"].ToString();
@@ -145,7 +145,7 @@ namespace appserver
                         if (dr["options"].ToString() != "")
                         {
                             string[] arr = dr["options"].ToString().Split(',');
-                            bjson = bjson + "{\"num\":" + l1 + ",\"sjson\":[";
+                            bjson = bjson + "{\"num\":" + num + ",\"sjson\":[";
                             foreach (string sc in arr)
                             {
                                 bjson = bjson + "\"" + JsonHelp.String2Json(sc) + "\",";
@@ -153,7 +153,7 @@ namespace appserver
                             bjson = bjson.Substring(0, bjson.Length - 1);
                             bjson += "]},";
                         }
-                        l1++;
+                        num++;
                     }
                     if (bjson != "")
                     {
@@ -247,7 +247,7 @@ namespace appserver
                 string colsel = checktable.Rows[0]["pz00147"].ToString();
                 string djson = "[\"id\"";
                 string bjson = "";//bjson为设置下拉框的内容
-                int l1 = 1;
+                int num = 1;
                 foreach (DataRow dr in tontable.Rows)
                 {
                     colsel = colsel + "," + dr["pz00803"].ToString();
@@ -255,7 +255,7 @@ namespace appserver
                     if (dr["options"].ToString() != "")
                     {
                         string[] arr = dr["options"].ToString().Split(',');
-                        bjson = bjson + "{\"num\":" + l1 + ",\"sjson\":[";
+                        bjson = bjson + "{\"num\":" + num + ",\"sjson\":[";
                         foreach (string sc in arr)
                         {
                             bjson = bjson + "\"" + JsonHelp.String2Json(sc) + "\",";
@@ -263,7 +263,7 @@ namespace appserver
                         bjson = bjson.Substring(0, bjson.Length - 1);
                         bjson += "]},";
                     }
-                    l1++;
+                    num++;
                 }
                 if (bjson != "")
                 {

@@ -376,10 +376,10 @@ namespace appserver {
                 string sql = bb[0];
                 sql = "SELECT mon1=SUM(monall),mon2=SUM(monyu),mon3=SUM(monpay) FROM (" + sql + ") as BTN";
                 System.Data.DataTable mtable = DataHelp.GetDataSet(sql, ConnectionString);
-                string k100 = getAuto("12190");
+                string cgno = getAuto("12190");
                 DataTable dt = DataHelp.GetDataSet("select  * from sdim090 where 1=2", ConnectionString);    //创建主表 用于插入响应字段
                 string needcheck = DataHelp.countUser("SELECT top 1 pa00103 FROM dbo.sdpa001 WHERE  pa00107='CanNeedToCheck'", ConnectionString);
-                string bs02002 = k100;
+                string bs02002 = cgno;
                 dt.Clear();
                 System.Data.DataRow row = dt.NewRow();
                 string mainid = FunctionHelp.getRandomStrByTime();
@@ -1030,31 +1030,31 @@ namespace appserver {
                     return "";
                 }
 
-                string aa = ds.Tables["0"].Rows[0]["pa00103"].ToString();
+                string codeRule = ds.Tables["0"].Rows[0]["pa00103"].ToString();
                 string zdbm = ds.Tables["1"].Rows[0]["pz00137"].ToString();
                 string bdbm = ds.Tables["1"].Rows[0]["pz00112"].ToString();
                 DateTime dt = DateTime.Now;
                 //修改年月日part
-                string aa1 = aa.Replace("<YEAR>", dt.Year.ToString())
+                string sqlCodeRule = codeRule.Replace("<YEAR>", dt.Year.ToString())
                     .Replace("<MONTH>", dt.Month > 9 ? dt.Month.ToString() : "0" + dt.Month)
                     .Replace("<DAY>", dt.Day > 9 ? dt.Day.ToString() : "0" + dt.Day);
-                int first = aa1.IndexOf('*');
-                int last = aa1.LastIndexOf('*');
-                aa1 = aa1.Replace("*", "");//去掉星号
-                string sql = "select top 1 " + zdbm + " from " + bdbm + "  where " + zdbm + " like '%" + aa1 + "%' order by  len(" + zdbm + ") desc," + zdbm + " desc";
+                int first = sqlCodeRule.IndexOf('*');
+                int last = sqlCodeRule.LastIndexOf('*');
+                sqlCodeRule = sqlCodeRule.Replace("*", "");//去掉星号
+                string sql = "select top 1 " + zdbm + " from " + bdbm + "  where " + zdbm + " like '%" + sqlCodeRule + "%' order by  len(" + zdbm + ") desc," + zdbm + " desc";
                 DataTable dt2 = DataHelp.GetDataSet(sql, ConnectionString);
                 int bm = 1; //自动编号
                 string bm1 = "";//编号
                 if (dt2.Rows.Count > 0) {
                     bm1 = dt2.Rows[0][0].ToString();
-                    if (aa1.Length + last - first + 1 < bm1.Length) {
+                    if (sqlCodeRule.Length + last - first + 1 < bm1.Length) {
                         last = last + 1;//如果从数据库中获取的字符比这边的长 则要将last+1
                     }
                     string bm2 = bm1.Substring(first, last - first + 1);
                     int k = Convert.ToInt32(bm2) + 1;
                     bm = k;
                 } else {
-                    bm1 = aa.Replace("*", "0").Replace("<YEAR>", dt.Year.ToString())
+                    bm1 = codeRule.Replace("*", "0").Replace("<YEAR>", dt.Year.ToString())
                     .Replace("<MONTH>", dt.Month > 9 ? dt.Month.ToString() : "0" + dt.Month)
                     .Replace("<DAY>", dt.Day > 9 ? dt.Day.ToString() : "0" + dt.Day);
                 }
@@ -1063,11 +1063,11 @@ namespace appserver {
                 for (int i = 0; i < num; i++) {
                     zeros = zeros + "0";
                 }
-                string sql1 = bm1.Substring(0, first) + zeros + bm.ToString();
+                string result = bm1.Substring(0, first) + zeros + bm.ToString();
                 if (last + 1 < bm1.Length) {
-                    sql1 = sql1 + bm1.Substring(last + 1);
+                    result = result + bm1.Substring(last + 1);
                 }
-                return sql1;
+                return result;
             } catch (Exception) {
                 throw;
             }

@@ -218,7 +218,7 @@ namespace appserver
 
             string keyid = Extensions.Request(context, "keyid");
             string status = Extensions.Request(context, "sta")??"2";
-            string teststr = "";
+            string replymsg = "";
             string strmsg = DateTime.Now.ToString("yyyy-MM-dd HH:mm");
             string userid = Extensions.Request(context, "userid") ?? "";
             string username = Extensions.Request(context, "username") ?? "";
@@ -247,13 +247,13 @@ namespace appserver
                 strname = strname + "(" + username + ")";
             }
 
-            teststr = "{[" + uname + "],[" + strmsg + "],[" + strname + "]},";
+            replymsg = "{[" + uname + "],[" + strmsg + "],[" + strname + "]},";
             if (reasion != "")
             {
-                teststr = teststr + "{[" + username + "],[" + strmsg + "],[" + reasion + "]},";
+                replymsg = replymsg + "{[" + username + "],[" + strmsg + "],[" + reasion + "]},";
 
             }
-            string sql = "update sdpz043 set pz04307='" + EscapeSql(status) + "',pz04311=isnull(pz04311,'')+'" + EscapeSql(teststr) + "' where pz04301='" + EscapeSql(keyid) + "'";
+            string sql = "update sdpz043 set pz04307='" + EscapeSql(status) + "',pz04311=isnull(pz04311,'')+'" + EscapeSql(replymsg) + "' where pz04301='" + EscapeSql(keyid) + "'";
 
             int result = DataHelp.ExecuteNonQuery(sql, con);
             sendsysinfo(keyid);//发送系统消息
@@ -349,7 +349,7 @@ namespace appserver
             if (pos == dtpz043.Rows.Count - 1 || pos < 0)
             {
                 //完成审时   
-                string teststr1 = "update sdpz043 set pz04314=2,pz04307=2,pz04311=isnull(pz04311,'')+'" + EscapeSql(replymsg) + "' where pz04301='" + EscapeSql(keyid) + "'" +
+                string finishsql = "update sdpz043 set pz04314=2,pz04307=2,pz04311=isnull(pz04311,'')+'" + EscapeSql(replymsg) + "' where pz04301='" + EscapeSql(keyid) + "'" +
                 " update sdoa011 set oa01108=1 where oa01101='" + EscapeSql(DataHelp.FormatToString(keyfield)) + "'";
 
 
@@ -373,7 +373,7 @@ namespace appserver
 
                     if (DataHelp.FormatToInt(fc.LockMaster[fc.CheckField]) == 1)
                     {
-                        DataHelp.ExecuteNonQuery(teststr1, con);
+                        DataHelp.ExecuteNonQuery(finishsql, con);
                         return "\"该单据已审核\"";
                     }
                     fc.LockMaster[fc.CheckField] = "1";
@@ -388,7 +388,7 @@ namespace appserver
                     }
                 }
                 //单据保存成功后流程才算完成
-                DataHelp.ExecuteNonQuery(teststr1, con);
+                DataHelp.ExecuteNonQuery(finishsql, con);
 
             }
             else if (pos >= 0)
@@ -408,7 +408,7 @@ namespace appserver
         }
         public void sendsysinfo(string keyid)
         {
-            string teststr = @"INSERT INTO   sdpz029  
+            string sqlSys = @"INSERT INTO   sdpz029  
 SELECT  NEWID(),pz04309,Convert(VARCHAR(20),GetDate(),20),
 '我已经完成了 流程:['+pz04302+'],状态更新为:'+
  CASE  WHEN pz04308=0 THEN '已阅读' 
@@ -423,8 +423,8 @@ SELECT  NEWID(),pz04309,Convert(VARCHAR(20),GetDate(),20),
 WHERE  EXISTS (SELECT oa01201 FROM sdoa012 WHERE ((oa01213=0 AND oa01211=0) OR (oa01213<>0 AND oa01212=0)) " +
 "  AND oa01202=pz04316  AND  oa01204=pz04315 )";
 
-            teststr = teststr + " and  pz04301='" + EscapeSql(keyid) + "'";
-            DataHelp.ExecuteNonQuery(teststr, con);
+            sqlSys = sqlSys + " and  pz04301='" + EscapeSql(keyid) + "'";
+            DataHelp.ExecuteNonQuery(sqlSys, con);
         }
         public string checkNo(string context)
         {  

@@ -31,9 +31,9 @@ namespace appserver {
                 int dayValue;
                 day = int.TryParse(day, out dayValue) ? dayValue.ToString() : "3";
                 DateTime time = DateTime.Now;
-                string data = time.ToString("yyyy-MM-dd");
-                string sql = string.Format(bs003sql, data, day)
-                            +" union "+string.Format(bs015sql, data, day)
+                string date = time.ToString("yyyy-MM-dd");
+                string sql = string.Format(bs003sql, date, day)
+                            +" union "+string.Format(bs015sql, date, day)
                             + " union " + bs009sql
                             + " union " + st009sql;
                 string iserp = context.Request("iserp") ?? "";
@@ -60,12 +60,12 @@ namespace appserver {
             int dayValue;
             day = int.TryParse(day, out dayValue) ? dayValue.ToString() : "7";
             DateTime time = DateTime.Now;
-            string data = time.ToString("yyyy-MM-dd");
-            string sql = string.Format(bs003sql, data, day)
-                +" union "+ string.Format(bs015sql, data, day) 
-                + " union " + string.Format(ym005sql, data, day)
-                + " union " + string.Format(ym006sql, data, day)
-                + " union " + string.Format(ym006sql02, data, day)
+            string date = time.ToString("yyyy-MM-dd");
+            string sql = string.Format(bs003sql, date, day)
+                +" union "+ string.Format(bs015sql, date, day) 
+                + " union " + string.Format(ym005sql, date, day)
+                + " union " + string.Format(ym006sql, date, day)
+                + " union " + string.Format(ym006sql02, date, day)
                 + " union " + bs009sql
                 + " union " + st009sql;
             DataTable tat = DataHelp.GetDataSet(sql, this.con);
