@@ -41,7 +41,7 @@ namespace appserver
                 }
                 else
                 {
-                    List<string> collst = Extensions.Request(context, "colname").ToString().Split(',').ToList<string>();
+                    List<string> collst = Extensions.Request(context, "colname").ToString().Split(',').ToList();
                     string[] ccv = Extensions.Request(context, "colvalue").ToString().Split(',');
                     string cws = "1=2 ";
                     foreach (DataRow item in dt_Must.Rows)
@@ -49,7 +49,7 @@ namespace appserver
                         cws += " or " + item["pz01012"] + "='" + ccv[collst.LastIndexOf(item["pz01012"].ToString())].Replace("'", "''") + "' ";
                     }
                     string csql = "select  count(1) from " + dt.Rows[0]["pz00112"] + " where " + cws;
-                    is_ok = (DataHelp.countUser(csql, con)) == "0" ? true : false;
+                    is_ok = DataHelp.countUser(csql, con) == "0";
                 }
                 if (is_ok)
                 {
@@ -92,7 +92,7 @@ namespace appserver
 
                         cls += ",0";
                         cls += ",";
-                        cls += (",");
+                        cls += ",";
                     }
                     if (dt.Rows[0]["pz00145"].ToString() != "")
                     {
@@ -103,8 +103,7 @@ namespace appserver
                     }
                     cdt += "," + dt.Rows[0]["pz00147"].ToString();
                     cls += "," + mainid;
-                    List<string> c = cdt.Split(',').ToList<string>();
-                    List<string> colvalue = new List<string>();
+                    List<string> c = cdt.Split(',').ToList();
                     string[] v = cls.Split(',');
                     List<SqlParameter> list = new List<SqlParameter>();
                     foreach (DataRow pdr in pdt.Rows)
@@ -153,7 +152,7 @@ namespace appserver
                         string str2 = DataHelp.countUser("SELECT pa00103 FROM dbo.sdpa001 WHERE pa00107='CanNeedToCheck'", con);
                         if (str2 == "0")
                         {
-                            string str3 = FunctionHelp.checkfunction(userid, formid, mainid, con);
+                            FunctionHelp.checkfunction(userid, formid, mainid, con);
                         }
                     }
                     return "\"" + str + "\"";
@@ -204,12 +203,11 @@ namespace appserver
         #region 领用
         public string InsertBs016Rows(string context, string manid)
         {
-            string ids1 = Extensions.Request(context, "ids").ToString();
-            string ids = ids1; string[] idlist = ids.Split(',');
+            string ids = Extensions.Request(context, "ids").ToString(); string[] idlist = ids.Split(',');
             string nums = Extensions.Request(context, "nums").ToString(); string[] numlist = nums.Split(',');
             string mons = Extensions.Request(context, "mons").ToString(); string[] monlist = mons.Split(',');
             string prices = Extensions.Request(context, "price") ?? ""; string[] pricelist = prices.Split(',');
-            string[] sqla = { "select * from sdbs016 where 1=2", "select bs00201,bs00208,bs00211 from sdbs002 where  bs00201 in ('" + ids1.Replace("'", "''").Replace(",", "','") + "')" };
+            string[] sqla = { "select * from sdbs016 where 1=2", "select bs00201,bs00208,bs00211 from sdbs002 where  bs00201 in ('" + ids.Replace("'", "''").Replace(",", "','") + "')" };
             DataSet ds = DataHelp.getDs(sqla, con);
             DataTable dt = ds.Tables["0"];
             DataTable dt1 = ds.Tables["1"];
@@ -252,12 +250,11 @@ namespace appserver
         #region 入库
         public string InsertBs004Rows(string context, string manid)
         {
-            string ids1 = Extensions.Request(context, "ids").ToString();
-            string ids = ids1; string[] idlist = ids.Split(',');
+            string ids = Extensions.Request(context, "ids").ToString(); string[] idlist = ids.Split(',');
             string nums = Extensions.Request(context, "nums").ToString(); string[] numlist = nums.Split(',');
             string mons = Extensions.Request(context, "mons").ToString(); string[] monlist = mons.Split(',');
             string prices = Extensions.Request(context, "price") ?? ""; string[] pricelist = prices.Split(',');
-            string[] sqla = { "select * from sdbs004 where 1=2", "select bs00201,bs00208,bs00210 from sdbs002 where  bs00201 in ('" + ids1.Replace("'", "''").Replace(",", "','") + "')" };
+            string[] sqla = { "select * from sdbs004 where 1=2", "select bs00201,bs00208,bs00210 from sdbs002 where  bs00201 in ('" + ids.Replace("'", "''").Replace(",", "','") + "')" };
             DataSet ds = DataHelp.getDs(sqla, con);
             DataTable dt = ds.Tables["0"];
             DataTable dt1 = ds.Tables["1"];

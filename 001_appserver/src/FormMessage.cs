@@ -280,7 +280,7 @@ namespace appserver
                     whereString = whereString + "and (isnull(" + this.DeleteFieldStr + ",0)=1 ) ";
                 }
             }
-            whereString = whereString.TrimStart(new char[] { 'a', 'n', 'd' });
+            whereString = whereString.TrimStart('a', 'n', 'd');
             if (whereString != "")
             {
                 whereString = " where " + whereString;
@@ -555,7 +555,7 @@ namespace appserver
                         updateCheck = this.FormatToString(this.LockMaster[this.CheckField]);
                         updateCheckMan = this.FormatToString(this.LockMaster[this.CheckManField]);
                         updateCheckDate = this.FormatToString(this.LockMaster[this.CheckDateField]);
-                        tempTable = this.RunSql(string.Concat(new object[] { this.MasterSqlString, " where ", this.KeyField, " = '", SqlLiteral(this.FormatToString(this.LockMaster[this.KeyField])), "'" }));
+                        tempTable = this.RunSql(this.MasterSqlString + " where " + this.KeyField + " = '" + SqlLiteral(this.FormatToString(this.LockMaster[this.KeyField])) + "'");
                         if (tempTable.Rows.Count > 0)
                         {
                             tempTable.Rows[0][this.CheckField] = "0";
@@ -719,7 +719,7 @@ namespace appserver
                 {
                     whereString = whereString + "and (" + this.DetailCodeFiltrate + ") ";
                 }
-                whereString = whereString.TrimStart(new char[] { 'a', 'n', 'd' });
+                whereString = whereString.TrimStart('a', 'n', 'd');
                 if (whereString != "")
                 {
                     whereString = " where " + whereString;
@@ -731,8 +731,7 @@ namespace appserver
                 if (whereString.IndexOf("@key") != -1)
                 {
                     this.DetailSelect = new SqlCommand(this.DetailSqlString + whereString + orderString);
-                    SqlParameter value = new SqlParameter("@key", KeyCode);
-                    this.DetailSelect.Parameters.Add(value);
+                    this.DetailSelect.Parameters.Add(new SqlParameter("@key", KeyCode));
                 }
                 if (this.SDADetail == null)
                 {
@@ -801,8 +800,7 @@ namespace appserver
             SqlDbType dbType = SqlDbType.VarChar;
             foreach (DataRow row in rowArray)
             {
-                string str2 = this.FormatToString(row["pz00206"]);
-                switch (str2)
+                switch (this.FormatToString(row["pz00206"]))
                 {
                     case "varchar":
                         dbType = SqlDbType.VarChar;
@@ -871,31 +869,31 @@ namespace appserver
                         table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='0010904') and pz02502='{1}'", "0010916", SqlLiteral(this.global.LoginUserID)));
                         break;
                     case "02502":
-                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}') and pz02502='{2}'", new object[] { "02502", "1200212", SqlLiteral(this.global.LoginUserID) }));
+                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}') and pz02502='{2}'", "02502", "1200212", SqlLiteral(this.global.LoginUserID)));
                         break;
                     case "0250202":
-                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}') and pz02502='{2}'", new object[] { "02502", "1200212", SqlLiteral(this.global.LoginUserID) }));
+                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}') and pz02502='{2}'", "02502", "1200212", SqlLiteral(this.global.LoginUserID)));
                         break;
                     case "1200212":
-                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}') and pz02502='{2}'", new object[] { "02502", "1200212", SqlLiteral(this.global.LoginUserID) }));
+                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}') and pz02502='{2}'", "02502", "1200212", SqlLiteral(this.global.LoginUserID)));
                         break;
                     case "1210202":
-                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}' or pz00102='{3}') and pz02502='{2}'", new object[] { "12192", "1210202", SqlLiteral(this.global.LoginUserID), "1210203" }));
+                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}' or pz00102='{3}') and pz02502='{2}'", "12192", "1210202", SqlLiteral(this.global.LoginUserID), "1210203"));
                         break;
                     case "1210203":
-                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}' or pz00102='{3}') and pz02502='{2}'", new object[] { "12192", "1210202", SqlLiteral(this.global.LoginUserID), "1210203" }));
+                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}' or pz00102='{3}') and pz02502='{2}'", "12192", "1210202", SqlLiteral(this.global.LoginUserID), "1210203"));
                         break;
                     case "1210102":
-                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}' or pz00102='{3}') and pz02502='{2}'", new object[] { "12190", "1210102", SqlLiteral(this.global.LoginUserID), "1210103" }));
+                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}' or pz00102='{3}') and pz02502='{2}'", "12190", "1210102", SqlLiteral(this.global.LoginUserID), "1210103"));
                         break;
                     case "1210103":
-                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}' or pz00102='{3}') and pz02502='{2}'", new object[] { "12190", "1210102", SqlLiteral(this.global.LoginUserID), "1210103" }));
+                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}' or pz00102='{3}') and pz02502='{2}'", "12190", "1210102", SqlLiteral(this.global.LoginUserID), "1210103"));
                         break;
                     case "1200305":
-                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}') and pz02502='{2}'", new object[] { "1200305", "12021", SqlLiteral(this.global.LoginUserID) }));
+                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}') and pz02502='{2}'", "1200305", "12021", SqlLiteral(this.global.LoginUserID)));
                         break;
                     case "1201506":
-                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}') and pz02502='{2}'", new object[] { "1201506", "12023", SqlLiteral(this.global.LoginUserID) })); 
+                        table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where (pz00102='{0}' or pz00102='{1}') and pz02502='{2}'", "1201506", "12023", SqlLiteral(this.global.LoginUserID))); 
                         break;
                     default:
                         table = this.RunSql(string.Format("select sdpz025.* from sdpz025 left join sdpz017 on pz01701=pz02503 left join sdpz001 on pz00101=pz01704 where pz00102='{0}' and pz02502='{1}'", SqlLiteral(this.FormCode), SqlLiteral(this.global.LoginUserID)));
@@ -979,8 +977,7 @@ namespace appserver
             {
                 if ((this.FormatToInt(row["pz00813"]) == 1) && (this.FormatToString(row["pz01315"]) != ""))
                 {
-                    string str = this.FormatToString(row["pz01315"]);
-                    string[] strArray = str.Split(new char[] { ',' });
+                    string[] strArray = this.FormatToString(row["pz01315"]).Split(',');
                     for (int i = 0; i < strArray.Length; i++)
                     {
                         this.CbbFieldName.Add(this.FormatToString(row["pz00803"]));

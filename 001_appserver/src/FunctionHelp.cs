@@ -180,14 +180,13 @@ namespace appserver
         private static char getRandomChar()
         {
             int rint = m_rnd.Next(48, 122);
-            while (((char)rint <= (char)57 && (char)rint >= (char)65) || ((char)rint > (char)90 && (char)rint < (char)97) || (char)rint == (char)58 || (char)rint == (char)59 || (char)rint == (char)60 || (char)rint == (char)61 || (char)rint == (char)62 || (char)rint == (char)63 || (char)rint == (char)64)
+            while ((rint <= 57 && rint >= 65) || (rint > 90 && rint < 97) || rint == 58 || rint == 59 || rint == 60 || rint == 61 || rint == 62 || rint == 63 || rint == 64)
                 rint = m_rnd.Next(48, 122);
             return (char)rint;
         }
         public static string getRandomStrByTime()
         {
-            string retun = Guid.NewGuid().ToString();
-            return retun;
+            return Guid.NewGuid().ToString();
         }
         public static string getRandomString(int length)
         {
@@ -210,8 +209,7 @@ namespace appserver
             string sql = String.Format(@"select pz02504 from sdpz025 WHERE pz02503=(
                         SELECT TOP 1 pz01701 from sdpz017 WHERE pz01704 IN(SELECT pz00101 FROM dbo.sdpz001 WHERE pz00102='{0}') AND pz01707=0
                         ) and pz02502='{1}'", SqlText(formId), SqlText(logId));
-            DataTable dt;
-             dt = DataHelp.GetDataSet(sql,con);
+            DataTable dt = DataHelp.GetDataSet(sql,con);
             string rightFunstr = "";
             foreach (DataRow dr in dt.Rows)
             {

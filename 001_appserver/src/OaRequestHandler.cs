@@ -70,7 +70,7 @@ namespace appserver
            string userid = context.Request("userid"); 
 
            DataTable astlist = DataHelp.GetDataSet("select * from sdoa009 where oa00901='" + FunctionHelp.SqlText(keyid) + "'", con);
-           string sqlset = string.Format(@"select * from sdoa011 where 1=2  select * from sdoa012 where 1=2");
+           string sqlset = @"select * from sdoa011 where 1=2  select * from sdoa012 where 1=2";
            DataSet ds_sendinfo = DataHelp.getDs(sqlset, con);
            DataTable dt_main = ds_sendinfo.Tables[0];
            DataTable dt_detail = ds_sendinfo.Tables[1];
@@ -258,7 +258,7 @@ WHERE  pz04314=0   ";
        }
        public string getck(string context)
        {
-           string keyid = context.Request("keyid").ToString(); ;
+           string keyid = context.Request("keyid").ToString();
            string sql = "select oa01003,oa01005,oa01007,oa01011,oa01012,st00602=isnull((select top 1 st00602 from sdst006 where st00601=oa01004),''), oa01004,oa01005,oa01009,oa01010 from sdoa010 where oa01002='" + FunctionHelp.SqlText(keyid) + "' order by  oa01013";
            return JsonHelp.ToJson(DataHelp.GetDataSet(sql, con));
        }
@@ -404,7 +404,7 @@ WHERE  pz04314=0   ";
             sqlDataAdapter.InsertCommand = SetSPCommand(spInsert, dtSPTable);
             sqlDataAdapter.UpdateCommand = SetSPCommand(spUpdate, dtSPTable);
             sqlDataAdapter.DeleteCommand = SetSPCommand(spDelete, dtSPTable);
-            return (sqlDataAdapter);
+            return sqlDataAdapter;
         }
 
         public SqlCommand SetSPCommand(string SPName, DataTable SPTable)
@@ -438,7 +438,7 @@ WHERE  pz04314=0   ";
             }
 
 
-            return (sqlCommand);
+            return sqlCommand;
         }
         public bool IsReusable
         {

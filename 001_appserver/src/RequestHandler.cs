@@ -387,8 +387,7 @@ namespace appserver
             cmd.CommandType = CommandType.StoredProcedure;
             cmd.CommandText = SPName;
 
-            DataRow[] myRow;
-            myRow = SPTable.Select("pz00202='" + SPName + "'");
+            DataRow[] myRow = SPTable.Select("pz00202='" + SPName + "'");
             SqlDbType sd = SqlDbType.VarChar;
 
             foreach (DataRow Dr in myRow)//这里的myRow中应该存储的是从表中取出的参数NAME

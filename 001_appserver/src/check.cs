@@ -55,7 +55,7 @@ namespace appserver
 
                String sql="select  count(1) from sdpz025 where pz02502='"+uid+"' and pz02503=(select top 1 pz01703 from sdpz017 where pz01704=(select top 1  pz00101 from sdpz001 where pz00102='"+fId+"')) and pz02504='"+num+"'";
                 
-               return  Convert.ToInt32(DataHelp.countUser(sql, Connection))>0?true:false;
+               return  Convert.ToInt32(DataHelp.countUser(sql, Connection))>0;
             }
             
            
@@ -130,7 +130,6 @@ namespace appserver
                 string StatueNow = Extensions.Request(context, "StatueNow").ToString();
                 string uid = Extensions.Request(context, "userid").ToString();
                
-                string fid = "3";
                 string retu = "";
 
                 String keyIds  = Extensions.Request(context, "keyIds").ToString();
@@ -175,7 +174,7 @@ namespace appserver
                 global.LoginUserName = "";
                 global.ConnectionString = Connection;
 
-                appserver.FormMessage fm = new appserver.FormMessage(global, formID, false, true);
+                FormMessage fm = new FormMessage(global, formID, false, true);
                 fm.GetDTMaster(fm.KeyField + "='" + Esc(keyid) + "'");
                 if (fm.DTMaster == null || fm.DTMaster.Rows.Count != 1)
                 {

@@ -31,8 +31,7 @@ namespace appserver {
 
                 //sdpz001获取删除过程，主键字段，表名,检查是否删除主表
                 string ismain = context.Request("ismain") ?? "0";//0子表，1主表
-                string sql = "";
-                sql = "select top 1 * from sdpz002 where pz00208='" + formid + "' and pz00202=";
+                string sql = "select top 1 * from sdpz002 where pz00208='" + formid + "' and pz00202=";
                 if (ismain == "0") {
                     sql += "(select top 1 pz00111 from sdpz001 where pz00102='" + formid + "')";
                 } else {
@@ -89,16 +88,14 @@ namespace appserver {
                 return "\"请正确填写参数\"";
             }
             string ismain = context.Request("ismain") ?? "0";//0子表，1主表
-            string sql = "";
-            sql = "select top 1 * from sdpz002 where pz00208='" + formid + "' and pz00202=";
+            string sql = "select top 1 * from sdpz002 where pz00208='" + formid + "' and pz00202=";
             if (ismain == "0") {
                 sql += "(select top 1 pz00111 from  sdpz001 where pz00102='" + formid + "')";
             } else {
                 sql += "(select top 1 pz00119 from sdpz001 where pz00102='" + formid + "')";
             }
             DataTable tb = DataHelp.GetDataSet(sql, tprcon);
-            string keyidget = context.Request("keyid") ?? "";
-            string keyid = keyidget;
+            string keyid = context.Request("keyid") ?? "";
             string[] keyids = keyid.Split(',');
             string procedure = tb.Rows[0]["pz00202"].ToString();
             SqlCommand cmd = null;
@@ -119,7 +116,7 @@ namespace appserver {
                     cmd.Parameters.AddRange(sqlparams);
                     cmd.Transaction = trans;
                     try {
-                        int res = cmd.ExecuteNonQuery();
+                        cmd.ExecuteNonQuery();
                         trans.Commit();
                     } catch (Exception) {
                         trans.Rollback();

@@ -129,7 +129,7 @@ namespace appserver
                 {
                     tonsql[1] = "select  options=ISNULL((SELECT TOP 1 pz01315 FROM sdpz013 WHERE pz01313=pz00803),''),pz00803,pz00804,pz00826=isnull(pz00826,0) from sdpz008 where pz00802='" + SqlText(formid) + "' and pz00812=1 and pz00827=1 order by len(pz00809),pz00809";
                 }
-                DataSet checkds = appserver.DataHelp.getDs(tonsql, con);
+                DataSet checkds = DataHelp.getDs(tonsql, con);
                 DataTable checktable = checkds.Tables["0"];
                 DataTable tontable = checkds.Tables["1"];
                 if (checktable.Rows[0]["pz00120"].ToString() != "")
@@ -174,7 +174,7 @@ namespace appserver
                         sql1 = sql1 + " and " + checktable.Rows[0]["pz00149"] + "='" + SqlText(keyid) + "'";
                     }
                     string sql2 = "select  " + colsel + " from (" + sql1 + ") as ntb  ";
-                    string selret = appserver.JsonHelp.ToJsonN(appserver.DataHelp.GetDataSet(sql2, con));
+                    string selret = JsonHelp.ToJsonN(DataHelp.GetDataSet(sql2, con));
                     return "[" + selret + "," + djson + "," + bjson + "]";
                 }
                 else
@@ -195,7 +195,7 @@ namespace appserver
             try
             {
                 string formid = context.Request("formid").ToString();
-                string icount = appserver.DataHelp.countUser("select top 1 p00156 from sdpz001 where pz00102='" + SqlText(formid) + "'");
+                string icount = DataHelp.countUser("select top 1 p00156 from sdpz001 where pz00102='" + SqlText(formid) + "'");
                 if ((icount == null)||(icount == ""))
                 {
                     return "[]";
@@ -212,7 +212,7 @@ namespace appserver
                 {
                     tonsql[1] = "select  options=ISNULL((SELECT TOP 1 pz01315 FROM sdpz013 WHERE pz01313=pz00803),''),pz00803,pz00804,pz00826=isnull(pz00826,0) from sdpz008 where pz00802='" + SqlText(formid) + "' and pz00812=0 and pz00827=1 order by len(pz00809),pz00809";
                 }
-                DataSet checkds = appserver.DataHelp.getDs(tonsql, con);
+                DataSet checkds = DataHelp.getDs(tonsql, con);
                 DataTable checktable = checkds.Tables["0"];
                 DataTable tontable = checkds.Tables["1"];
                 string lensize = Convert.ToInt32(context.Request("lensize")??"10").ToString();
@@ -292,8 +292,8 @@ namespace appserver
                 }
                 selectpage = "select top @lensize * from(select top @startIndex " + colsel + " from (@sqlcomon) as ntb where @slike order by " + orderby + " ) as btb order by " + resortsql + " ";
 
-                string selret = appserver.JsonHelp.ToJsonN(appserver.DataHelp.GetDataSet(sql1, con));
-                return "[" + selret + ",\"" + appserver.DataHelp.countUser(sqlcount, con) + "\"," + djson + ",\"" + selectpage.Replace("\r\n", "\\r\\n") + "\",\"" + sqlcomon.Replace("\r\n", "\\r\\n") + "\",\"" + keystr.Replace("\r\n", "\\r\\n") + "\"," + bjson + "]";
+                string selret = JsonHelp.ToJsonN(DataHelp.GetDataSet(sql1, con));
+                return "[" + selret + ",\"" + DataHelp.countUser(sqlcount, con) + "\"," + djson + ",\"" + selectpage.Replace("\r\n", "\\r\\n") + "\",\"" + sqlcomon.Replace("\r\n", "\\r\\n") + "\",\"" + keystr.Replace("\r\n", "\\r\\n") + "\"," + bjson + "]";
             }
             catch (Exception e)
             {
@@ -326,15 +326,15 @@ namespace appserver
                 {
                     if (skeyword != "")
                     {
-                        icount = appserver.DataHelp.countUser("select count(1) from (" + sqlcomon + ") as BTN where " + keylike, con);
+                        icount = DataHelp.countUser("select count(1) from (" + sqlcomon + ") as BTN where " + keylike, con);
                     }
                     else
                     {
-                        icount = appserver.DataHelp.countUser("select count(1) from (" + sqlcomon + ") as BTN ", con);
+                        icount = DataHelp.countUser("select count(1) from (" + sqlcomon + ") as BTN ", con);
                     }
                 }
                 resql = resql.Replace("@lensize", lengSize.ToString()).Replace("@startIndex", iresultstart.ToString()).Replace("@sqlcomon", sqlcomon).Replace("@slike", slike);
-                return "[" + appserver.JsonHelp.ToJsonN(appserver.DataHelp.GetDataSet(resql, con)) + ",\"" + icount + "\"]";
+                return "[" + JsonHelp.ToJsonN(DataHelp.GetDataSet(resql, con)) + ",\"" + icount + "\"]";
             }
             catch (Exception e)
             {

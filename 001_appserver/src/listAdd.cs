@@ -149,7 +149,7 @@ namespace appserver {
                 //获取顺序号
                 string[] spu = Regex.Split(agcode, "/JY", RegexOptions.IgnoreCase);
                 int n = int.Parse(spu[1]) + 1;
-                string agcode2 = String.Format("{0:" + ("000") + "}", n);
+                string agcode2 = String.Format("{0:000}", n);
 
                 return spu[0] + "/JY" + agcode2;
             }
@@ -202,9 +202,9 @@ namespace appserver {
             string sql = "";
             string dt1 = Extensions.Request(context, "stime") ?? "1977-01-01";
             string dt2 = Extensions.Request(context, "etime") ?? "2050-12-30";
-            sql = String.Format(@" SELECT  ym00601,ym00602,ym00603,ym00605,ym00606,ym00502,ym00508,bs00203,bs00205,st00102=isnull((select top 1 st00102 from sdst001 where st00101=bs00208),''),oths=ym00616
+            sql = @" SELECT  ym00601,ym00602,ym00603,ym00605,ym00606,ym00502,ym00508,bs00203,bs00205,st00102=isnull((select top 1 st00102 from sdst001 where st00101=bs00208),''),oths=ym00616
            from sdym006 left join sdym005 on ym00501 = ym00604 left join sdbs002 on bs00201 = ym00617
-            WHERE  ISNULL(ym00614,0)=1 AND ISNULL(ym00618,0)=0 ");
+            WHERE  ISNULL(ym00614,0)=1 AND ISNULL(ym00618,0)=0 ";
             string qrcode = Extensions.Request(context, "qrcode") ?? "";
             if (qrcode!="") {
                 sql=sql+"and (bs00202='"+EscapeSql(qrcode)+"' or ym00602='"+EscapeSql(qrcode)+"' or ym00622 ='"+EscapeSql(qrcode)+"')";
@@ -288,21 +288,18 @@ namespace appserver {
                 string bankid = Extensions.Request(context, "bankid").ToString();
                 string cuid = Extensions.Request(context, "keyid").ToString();
                 string userid = Extensions.Request(context, "userid").ToString();
-                string[] bb = new string[5];
                 //关联订单取 价税合计、已付
-                bb[0] = "select monall=sum(bs01514),monpay=sum(bs01517) from sdbs015 where bs01501 in ('" + EscapeSql(numid).Replace(",", "','") + @"') union all(select 0-sum(bs02314),0-sum(bs02317) from sdbs023 where bs02301 in ('" + EscapeSql(numid).Replace(",", "','") + @"'))";
-                string sql = bb[0];
+                string sql = "select monall=sum(bs01514),monpay=sum(bs01517) from sdbs015 where bs01501 in ('" + EscapeSql(numid).Replace(",", "','") + @"') union all(select 0-sum(bs02314),0-sum(bs02317) from sdbs023 where bs02301 in ('" + EscapeSql(numid).Replace(",", "','") + @"'))";
                 sql = "SELECT mon1=SUM(monall),mon3=SUM(monpay) FROM (" + sql + ") as BTN";
                 System.Data.DataTable mtable = DataHelp.GetDataSet(sql, ConnectionString);
                 string xsno = getAuto("12192");
                 System.Data.DataTable dt = DataHelp.GetDataSet("select  * from sdim092 where 1=2", ConnectionString);    //创建主表 用于插入响应字段
                 string needcheck = DataHelp.countUser("SELECT top 1 pa00103 FROM dbo.sdpa001 WHERE  pa00107='CanNeedToCheck'", ConnectionString);
-                string bs02002 = xsno;
                 dt.Clear();
                 System.Data.DataRow row = dt.NewRow();
                 string mainid = FunctionHelp.getRandomStrByTime();
                 row["im09201"] = mainid; //主键ID
-                row["im09202"] = bs02002;//单据编号
+                row["im09202"] = xsno;//单据编号
                 row["im09203"] = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"); //单据日期
                 row["im09205"] = cuid;
                 row["im09206"] = userid;
@@ -347,7 +344,7 @@ namespace appserver {
                 try {
                     DataHelp.UpdateInTransaction(ConnectionString, adp1, dt, adp2, tab);
                     if (needcheck == "0") {
-                        string msg = FunctionHelp.checkfunction(userid, "12192", mainid, ConnectionString);
+                        FunctionHelp.checkfunction(userid, "12192", mainid, ConnectionString);
                     }
                     return "\"yes\"";
                 } catch (Exception ex) {
@@ -370,22 +367,19 @@ namespace appserver {
                 string bankid = Extensions.Request(context, "bankid").ToString();
                 string cuid = Extensions.Request(context, "keyid").ToString();
                 string userid = Extensions.Request(context, "userid").ToString();
-                string[] bb = new string[5];
                 //关联订单取 价税合计、已付
-                bb[0] = "select monall=sum(bs00314),monyu=sum(bs00326),monpay=sum(bs00316) from sdbs003 where bs00301 in ('" + EscapeSql(numid).Replace(",", "','") + @"') union all(select 0-sum(bs02114),0,0-sum(bs02117) from sdbs021 where bs02101 in ('" + EscapeSql(numid).Replace(",", "','") + @"'))";
-                string sql = bb[0];
+                string sql = "select monall=sum(bs00314),monyu=sum(bs00326),monpay=sum(bs00316) from sdbs003 where bs00301 in ('" + EscapeSql(numid).Replace(",", "','") + @"') union all(select 0-sum(bs02114),0,0-sum(bs02117) from sdbs021 where bs02101 in ('" + EscapeSql(numid).Replace(",", "','") + @"'))";
                 sql = "SELECT mon1=SUM(monall),mon2=SUM(monyu),mon3=SUM(monpay) FROM (" + sql + ") as BTN";
                 System.Data.DataTable mtable = DataHelp.GetDataSet(sql, ConnectionString);
                 string cgno = getAuto("12190");
                 DataTable dt = DataHelp.GetDataSet("select  * from sdim090 where 1=2", ConnectionString);    //创建主表 用于插入响应字段
                 string needcheck = DataHelp.countUser("SELECT top 1 pa00103 FROM dbo.sdpa001 WHERE  pa00107='CanNeedToCheck'", ConnectionString);
-                string bs02002 = cgno;
                 dt.Clear();
                 System.Data.DataRow row = dt.NewRow();
                 string mainid = FunctionHelp.getRandomStrByTime();
 
                 row["im09001"] = mainid; //主键ID
-                row["im09002"] = bs02002;//单据编号
+                row["im09002"] = cgno;//单据编号
                 row["im09003"] = System.DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss"); //单据日期
                 row["im09005"] = cuid;
                 row["im09006"] = userid;
@@ -433,7 +427,7 @@ namespace appserver {
                 try {
                     DataHelp.UpdateInTransaction(ConnectionString, adp1, dt, adp2, tab);
                     if (needcheck == "0") {
-                        string msg = FunctionHelp.checkfunction(userid, "12190", mainid, ConnectionString);
+                        FunctionHelp.checkfunction(userid, "12190", mainid, ConnectionString);
                     }
                     return "\"yes\"";
                 } catch (Exception ex) {
@@ -550,8 +544,7 @@ namespace appserver {
                     int len = code.Length;
                     string num = code.Substring(len - 3, 3);
                     string code1 = (System.Convert.ToInt32(num) + 1).ToString();
-                    int num1 = code1.Length;
-                    int i = num1;
+                    int i = code1.Length;
                     for (; i < 3; i++) {
                         code1 = "0" + code1;
                     }
@@ -610,7 +603,7 @@ namespace appserver {
                 try {
                     DataHelp.UpdateInTransaction(ConnectionString, adp1, pickTable, adp2, tabs);
                     if (needcheck == "0") {
-                        string msg = FunctionHelp.checkfunction(userid, "12017", pickguid, ConnectionString);
+                        FunctionHelp.checkfunction(userid, "12017", pickguid, ConnectionString);
                     }
                     return "\"yes\"";
                 } catch (Exception ex) {
@@ -639,8 +632,7 @@ namespace appserver {
                 System.Data.DataTable tabs = ds.Tables["2"];
                 System.Data.DataTable pickTable = DataHelp.GetDataSet("select top 1 * from sdbs021 where 1=2", ConnectionString);
                 string needcheck = DataHelp.countUser("SELECT top 1 pa00103 FROM dbo.sdpa001 WHERE  pa00107='CanNeedToCheck'", ConnectionString);
-                string pickno = "";
-                pickno = getAuto("12021");
+                string pickno = getAuto("12021");
                 pickTable.Clear();
                 System.Data.DataRow pickrow = pickTable.NewRow();
                 string pickguid = FunctionHelp.getRandomStrByTime();
@@ -693,7 +685,7 @@ namespace appserver {
                 try {
                     DataHelp.UpdateInTransaction(ConnectionString, adp1, pickTable, adp2, tabs);
                     if (needcheck == "0") {
-                        string msg = FunctionHelp.checkfunction(userid, "12021", pickguid, ConnectionString);
+                        FunctionHelp.checkfunction(userid, "12021", pickguid, ConnectionString);
                     }
                     return "\"yes\"";
                 } catch (Exception ex) {
@@ -726,8 +718,7 @@ namespace appserver {
                 //增加退货单
                 System.Data.DataTable pickTable = DataHelp.GetDataSet("select top 1 * from sdbs023 where 1=2", ConnectionString);
                 string needcheck = DataHelp.countUser("SELECT top 1 pa00103 FROM dbo.sdpa001 WHERE  pa00107='CanNeedToCheck'", ConnectionString);
-                string pickno = "";
-                pickno = getAuto("12023");
+                string pickno = getAuto("12023");
                 pickTable.Clear();
                 System.Data.DataRow pickrow = pickTable.NewRow();
                 string pickguid = FunctionHelp.getRandomStrByTime();
@@ -780,7 +771,7 @@ namespace appserver {
                 try {
                     DataHelp.UpdateInTransaction(ConnectionString, adp1, pickTable, adp2, tabs);
                     if (needcheck == "0") {
-                        string msg = FunctionHelp.checkfunction(userid, "12023", pickguid, ConnectionString);
+                        FunctionHelp.checkfunction(userid, "12023", pickguid, ConnectionString);
                     }
                     return "\"yes\"";
                 } catch (Exception ex) {
@@ -823,8 +814,7 @@ namespace appserver {
                 int len = code.Length;
                 string num = code.Substring(len - 3, 3);
                 string code1 = (System.Convert.ToInt32(num) + 1).ToString();
-                int num1 = code1.Length;
-                int i = num1;
+                int i = code1.Length;
                 for (; i < 3; i++) {
                     code1 = "0" + code1;
                 }
@@ -882,7 +872,7 @@ namespace appserver {
             try {
                 DataHelp.UpdateInTransaction(ConnectionString, adp1, pickTable, adp2, tabs);
                 if (needcheck == "0") {
-                    string msg = FunctionHelp.checkfunction(userid, "12005", pickguid, ConnectionString);
+                    FunctionHelp.checkfunction(userid, "12005", pickguid, ConnectionString);
                 }
                 return "\"yes\"";
             } catch (Exception ex) {
@@ -990,7 +980,7 @@ namespace appserver {
             DT = DataHelp.GetDataSet(sql, ConnectionString);
             adp.InsertCommand = SetSPCommand(SPMain, DT);
             adp.UpdateCommand = SetSPCommand(SPEdit, DT);
-            adp.DeleteCommand = SetSPCommand(SPDel, DT); ;
+            adp.DeleteCommand = SetSPCommand(SPDel, DT);
             return adp;
         }
         //获取sql存储过程命令根据存储过程的名称
@@ -1051,8 +1041,7 @@ namespace appserver {
                         last = last + 1;//如果从数据库中获取的字符比这边的长 则要将last+1
                     }
                     string bm2 = bm1.Substring(first, last - first + 1);
-                    int k = Convert.ToInt32(bm2) + 1;
-                    bm = k;
+                    bm = Convert.ToInt32(bm2) + 1;
                 } else {
                     bm1 = codeRule.Replace("*", "0").Replace("<YEAR>", dt.Year.ToString())
                     .Replace("<MONTH>", dt.Month > 9 ? dt.Month.ToString() : "0" + dt.Month)

@@ -350,7 +350,7 @@ namespace appserver
             {
                 //完成审时   
                 string finishsql = "update sdpz043 set pz04314=2,pz04307=2,pz04311=isnull(pz04311,'')+'" + EscapeSql(replymsg) + "' where pz04301='" + EscapeSql(keyid) + "'" +
-                " update sdoa011 set oa01108=1 where oa01101='" + EscapeSql(DataHelp.FormatToString(keyfield)) + "'";
+                " update sdoa011 set oa01108=1 where oa01101='" + EscapeSql(keyfield) + "'";
 
 
                 Global1 global1 = new Global1();
@@ -358,7 +358,6 @@ namespace appserver
                 global1.LoginUserName = username;
                 global1.ConnectionString = con;
 
-                DataTable mdt = DataHelp.GetDataSet("select * from sdpz043 where pz04301='" + EscapeSql(keyid) + "'", con);
                 FormMessage fc = new FormMessage(global1, pz04312, false, true);
 
                 fc.GetDTMaster(fc.KeyField + "='" + EscapeSql(pz04313) + "'");
@@ -397,7 +396,7 @@ namespace appserver
                 string updatesql = "update sdpz043 set pz04314=2,pz04307=2,pz04311=isnull(pz04311,'')+'" + EscapeSql(replymsg) + "' where pz04301='" + EscapeSql(keyid) + "' " +
                       " update sdpz043 set pz04314=1 where pz04301='" + EscapeSql(nkey) + "' ";
 
-                int result = DataHelp.ExecuteNonQuery(updatesql, con);
+                DataHelp.ExecuteNonQuery(updatesql, con);
 
 
                 sendsysinfo(keyid);//发送系统消息

@@ -50,7 +50,7 @@ namespace appserver {
             } catch(Exception e)  {
                 FunctionHelp.WriteErorrLog(e);
                 return "\"\"";
-            };
+            }
         }
         /// <summary>
         /// 首页，获取数据

@@ -80,7 +80,6 @@ namespace appserver.json
                     
                     String wend = Parmsconent.Request("wend") == null ? "" : Parmsconent.Request("wend");
 
-                    String insertflower = "insert into sdpz027 values('" + idname + "','" + fid + "','" + tname + "','" + now + "','" + fname + "',null,'" + username + "','" + now + "')";
                     String sql2 = "";
                     if (wend == "1"|| fid=="")
                     {
@@ -97,7 +96,7 @@ namespace appserver.json
                     DataHelp.ExecuteNonQuery(sql2, con);
                 }
 
-                String Cts_fj = data.Substring(page + 9, data.Length - page - 9);
+                String Cts_fj = data.Substring(page + pagemark.Length, data.Length - page - pagemark.Length);
                 if (index == "1")
                     File.Delete(tPath);
                 if (total == "1")
@@ -201,8 +200,7 @@ namespace appserver.json
             int index = (int.Parse(Extensions.Request(context, "index") == null ? "1" : Extensions.Request(context, "index")));
             int total = (int.Parse(Extensions.Request(context, "total") == null ? "1" : Extensions.Request(context, "total")));
             int wj = 5000;
-            String weih = Application.StartupPath;
-            string tPath = FilePath(weih, fname);
+            string tPath = FilePath(Application.StartupPath, fname);
 
             Bitmap dBitmap = new Bitmap(tPath);
             MemoryStream sourceStreamA = new MemoryStream();
@@ -232,8 +230,7 @@ namespace appserver.json
             {
                 int index = (int.Parse(Extensions.Request(context, "index") == null ? "1" : Extensions.Request(context, "index")));
                 int total = (int.Parse(Extensions.Request(context, "total") == null ? "1" : Extensions.Request(context, "total")));
-                String weih = Application.StartupPath;
-                string tPath = FilePath(weih, fname);
+                string tPath = FilePath(Application.StartupPath, fname);
                 int wj = 6000;
 
                 FileInfo info = new FileInfo(tPath);//创建一个文件信息类的一个实例对象
@@ -262,10 +259,8 @@ namespace appserver.json
                 if (index == total)
                     wj = (int)(info.Length - wj * (total - 1));
 
-                int resd = 0;
                 if (index > 1)
                 {
-                    resd = 6000 * (index - 1);
                     fs.Seek(6000 * (index - 1), SeekOrigin.Begin);
                 }
                 byte[] buffer = new byte[wj];
@@ -289,8 +284,7 @@ namespace appserver.json
             {
                 int index = (int.Parse(Extensions.Request(context, "index") == null ? "1" : Extensions.Request(context, "index")));
                 int total = (int.Parse(Extensions.Request(context, "total") == null ? "1" : Extensions.Request(context, "total")));
-                String weih = Application.StartupPath;
-                string tPath = FilePath(weih, fname);
+                string tPath = FilePath(Application.StartupPath, fname);
                 int wj = 5000;
 
                 FileInfo info = new FileInfo(tPath);//创建一个文件信息类的一个实例对象
