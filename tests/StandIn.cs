@@ -11,7 +11,7 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Starts the SQL Server stand-in with a new database from 001_appserver/db and points projects.xml at it.</summary>
+    /// <summary>Starts the SQL Server stand-in with a new database from appserver/db and points projects.xml at it.</summary>
     public class StandIn : IDisposable
     {
         public static string Con;
@@ -27,7 +27,7 @@ namespace Tests
             port = ((IPEndPoint)l.LocalEndpoint).Port;
             l.Stop();
             string db = Path.Combine(Path.GetTempPath(), "erp-test-" + port + ".db");
-            string scripts = string.Join(" ", Directory.GetFiles(Path.Combine(root, "001_appserver", "db"), "*.sql").OrderBy(f => f).Select(f => "\"" + f + "\""));
+            string scripts = string.Join(" ", Directory.GetFiles(Path.Combine(root, "appserver", "db"), "*.sql").OrderBy(f => f).Select(f => "\"" + f + "\""));
             server = Process.Start(new ProcessStartInfo("dotnet", "\"" + Path.Combine(root, "stubs/sqlserver/bin/Debug/net10.0/SqlServerStandIn.dll") + "\" \"" + db + "\" " + port + " " + scripts)
             { UseShellExecute = false, RedirectStandardOutput = true });
             Assert.StartsWith("SQL Server stand-in", server.StandardOutput.ReadLine());
